@@ -1,0 +1,48 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class JetFlame : MonoBehaviour
+{
+	public AudioClip jetsound;
+
+	public float soundrate;
+
+	private float nextsound;
+
+	public float duration;
+
+	public JetFlame()
+	{
+		soundrate = 0.02f;
+		nextsound = 0f;
+		duration = 1f;
+	}
+
+	public virtual void Update()
+	{
+		if (Input.GetAxis("adelante") > 0f)
+		{
+			base.particleEmitter.emit = true;
+			// The light pulses between 0 and 8 once every duration seconds. soundrate spaces the
+			// one-shots at least 0.02 s apart.
+			float num = Time.time / duration * 2f * 3.1415927f;
+			float num2 = Mathf.Cos(num) * 0.5f + 0.5f;
+			base.light.intensity = num2 * 8f;
+			if (Time.time > nextsound)
+			{
+				base.audio.PlayOneShot(jetsound);
+				nextsound = Time.time + soundrate;
+			}
+		}
+		else
+		{
+			base.particleEmitter.emit = false;
+			base.light.intensity = 0f;
+		}
+	}
+
+	public virtual void Main()
+	{
+	}
+}

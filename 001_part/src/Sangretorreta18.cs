@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Collections;
+
+public class Sangretorreta18: MonoBehaviour {
+	public GameObject chispas;
+	public GameObject humonegro;
+	public GameObject humonegroacompa;
+	public GameObject Electricidad;
+	public GameObject humito;
+	public GameObject Explosion;
+	public AudioClip Exploturret;
+	public GameObject canete;
+	public GameObject Enemi;
+	public GameObject Health;
+	/// <summary>
+	/// Static, so every turret using this script shares one health value.
+	/// </summary>
+	public static int liveturret=100;
+	public bool canSpawnHealth=true;
+		
+	public void OnCollisionEnter(Collision collision) {//proceso de vidas de torretas
+		if(collision.gameObject.tag=="bala1"){
+			playerscript.Score+=20;
+			// Seven bala1 hits take 100 down to -5; one BalaNuclear hit is enough to kill.
+			liveturret-=15;
+		}
+		if(collision.gameObject.tag=="bala3"){
+			playerscript.Score+=50;
+			liveturret-=6;
+		}
+		if(collision.gameObject.tag=="Misilplasma"){
+			playerscript.Score+=200;
+			liveturret-=50;
+		}
+		if(collision.gameObject.tag=="BalaNuclear"){
+			playerscript.Score+=400;
+			liveturret-=100;
+		}
+		
+	}
+	public void Update() {//control de vidas
+		if(liveturret<=50){
+		Electricidad.gameObject.active = true;
+	}
+		if(liveturret<=30){
+		chispas.particleEmitter.emit = true;
+		humonegro.particleEmitter.emit = true;
+				humonegroacompa.particleEmitter.emit = true;
+	}
+		if(liveturret<=20){
+			humito.particleEmitter.emit = true;
+	}
+
+		// Still true on every frame after death, so a new dieturret starts each frame until canete
+		// is destroyed.
+		if(liveturret<=0){
+			StartCoroutine(dieturret());
+	}
+	}
+	
+	public IEnumerator	 dieturret() {
+		if(!audio.isPlaying){//explocion de la torreta;
+			PuntajeScreen.KillOkTOR=true;// killOk
+			Textobalas.Torretas+=1;// puntaje de torretas
+			audio.clip = Exploturret;
+			audio.Play();
+		}
+			Explosion.gameObject.active =true;
+		// Keeps the pickup to one per turret despite the repeated dieturret runs.
+		if(canSpawnHealth==true){
+			canSpawnHealth=false;
+			Instantiate(Health, transform.position, transform.rotation);
+		}
+			UltimoIman.findUpdate=true;
+		yield return new WaitForSeconds (2);
+		DestroyObject(canete);
+}
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+[Serializable]
+public class Sangretorreta27 : MonoBehaviour
+{
+	public GameObject chispas;
+	
+	public GameObject humonegro;
+	
+	public GameObject humonegroacompa;
+	
+	public GameObject Electricidad;
+	
+	public GameObject humito;
+	
+	public GameObject Explosion;
+	
+	public AudioClip Exploturret;
+	
+	public GameObject canete;
+	
+	public GameObject Enemi;
+	
+	public GameObject Health;
+	
+	public bool CanSpawnHealth;
+
+	public Sangretorreta27() => CanSpawnHealth = true;
+
+	/// <summary>
+	/// This is shared by all instances through static storage, with a starting value of 100.
+	/// </summary>
+	public static int liveturret = 100;
+
+	public void OnCollisionEnter(Collision collision)
+	{
+		// Each tag has its own separate check, and only the collider's one tag can match.
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "bala1"))
+		{
+			playerscript.Score = checked(playerscript.Score + 20);
+			// With checked arithmetic, an overflow throws rather than wrapping.
+			liveturret = checked(liveturret - 15);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "bala3"))
+		{
+			playerscript.Score = checked(playerscript.Score + 50);
+			liveturret = checked(liveturret - 6);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "Misilplasma"))
+		{
+			playerscript.Score = checked(playerscript.Score + 200);
+			liveturret = checked(liveturret - 50);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "BalaNuclear"))
+		{
+			playerscript.Score = checked(playerscript.Score + 400);
+			liveturret = checked(liveturret - 100);
+		}
+	}
+
+	public void Update()
+	{
+		Sangretorreta27 self = this;
+		// Electricity appears at 50 or below. Four bala1 hits bring 100 down to 40.
+		if (!(liveturret > 50))
+		{
+			Electricidad.gameObject.active = true;
+		}
+		if (!(liveturret > 30))
+		{
+			chispas.particleEmitter.emit = true;
+			humonegro.particleEmitter.emit = true;
+			humonegroacompa.particleEmitter.emit = true;
+		}
+		if (!(liveturret > 20))
+		{
+			humito.particleEmitter.emit = true;
+		}
+		// This stays true every frame after death, so dieturret is started repeatedly.
+		if (!(liveturret > 0))
+		{
+			StartCoroutine_Auto(self.dieturret());
+		}
+	}
+
+	public IEnumerator dieturret() => new ExplosionSequenceFour(this).GetEnumerator();
+
+	[Serializable]
+	internal sealed class ExplosionSequenceFour : Boo.Lang.GenericGenerator<WaitForSeconds>
+	{
+		internal Sangretorreta27 turret;
+
+		public ExplosionSequenceFour(Sangretorreta27 self_) => turret = self_;
+
+		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceFourEnumerator(turret);
+
+		[Serializable]
+		internal sealed class ExplosionSequenceFourEnumerator : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
+		{
+			internal Sangretorreta27 turret;
+
+			public ExplosionSequenceFourEnumerator(Sangretorreta27 self_) => turret = self_;
+
+			public override bool MoveNext()
+			{
+				bool result = default(bool);
+				switch (_state)
+				{
+				default:
+					// The kill is counted only when no clip is playing, which keeps repeated
+					// starts from each adding a kill during the sound.
+					if (!turret.audio.isPlaying)
+					{
+						PuntajeScreen.KillOkTOR = true;
+						Textobalas.Torretas = checked(Textobalas.Torretas + 1);
+						turret.audio.clip = turret.Exploturret;
+						turret.audio.Play();
+					}
+					turret.Explosion.gameObject.active = true;
+					// The flag drops before spawning, so only the first pass creates a pickup.
+					if (turret.CanSpawnHealth)
+					{
+						turret.CanSpawnHealth = false;
+						UnityEngine.Object.Instantiate(turret.Health, turret.transform.position, turret.transform.rotation);
+					}
+					UltimoIman.findUpdate = true;
+					result = Yield(2, new WaitForSeconds(2f));
+					break;
+				case 2:
+					UnityEngine.Object.DestroyObject(turret.canete);
+					// Result stays false, so the enumeration stops after canete is destroyed.
+					Yield(1, null);
+					break;
+				case 1:
+					break;
+				}
+				return result;
+			}
+		}
+	}
+}

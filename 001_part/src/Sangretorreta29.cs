@@ -1,0 +1,148 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+[Serializable]
+public class Sangretorreta29 : MonoBehaviour
+{
+	public GameObject chispas;
+	
+	public GameObject humonegro;
+	
+	public GameObject humonegroacompa;
+	
+	public GameObject Electricidad;
+	
+	public GameObject humito;
+	
+	public GameObject Explosion;
+	
+	public AudioClip Exploturret;
+	
+	public GameObject canete;
+	
+	public GameObject Enemi;
+	
+	public GameObject Health;
+	
+	public bool CanSpawnHealth;
+
+	public Sangretorreta29() => CanSpawnHealth = true;
+
+	/// <summary>
+	/// This is a static field, so one health value serves every instance, starting from 100.
+	/// </summary>
+	public static int liveturret = 100;
+
+	public void OnCollisionEnter(Collision collision)
+	{
+		// Independent tag checks suit collisions, since one tag means only one matching branch.
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "bala1"))
+		{
+			playerscript.Score = checked(playerscript.Score + 20);
+			// Seven bala1 hits take 100 to -5. The fourth, at 40, already turns on the
+			// electricity.
+			liveturret = checked(liveturret - 15);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "bala3"))
+		{
+			playerscript.Score = checked(playerscript.Score + 50);
+			liveturret = checked(liveturret - 6);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "Misilplasma"))
+		{
+			playerscript.Score = checked(playerscript.Score + 200);
+			liveturret = checked(liveturret - 50);
+		}
+		if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(collision.gameObject, "tag"), "BalaNuclear"))
+		{
+			playerscript.Score = checked(playerscript.Score + 400);
+			liveturret = checked(liveturret - 100);
+		}
+	}
+
+	public void Update()
+	{
+		Sangretorreta29 self = this;
+		// A value equal to a threshold counts as crossed, because each check is "not greater
+		// than".
+		if (!(liveturret > 50))
+		{
+			Electricidad.gameObject.active = true;
+		}
+		if (!(liveturret > 30))
+		{
+			chispas.particleEmitter.emit = true;
+			humonegro.particleEmitter.emit = true;
+			humonegroacompa.particleEmitter.emit = true;
+		}
+		if (!(liveturret > 20))
+		{
+			humito.particleEmitter.emit = true;
+		}
+		// At zero or below this fires on every frame, restarting the sequence.
+		if (!(liveturret > 0))
+		{
+			StartCoroutine_Auto(self.dieturret());
+		}
+	}
+
+	public IEnumerator dieturret() => new ExplosionSequenceSix(this).GetEnumerator();
+
+	[Serializable]
+	internal sealed class ExplosionSequenceSix : Boo.Lang.GenericGenerator<WaitForSeconds>
+	{
+		internal Sangretorreta29 turret;
+
+		public ExplosionSequenceSix(Sangretorreta29 self_) => turret = self_;
+
+		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceSixEnumerator(turret);
+
+		[Serializable]
+		internal sealed class ExplosionSequenceSixEnumerator : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
+		{
+			internal Sangretorreta29 turret;
+
+			public ExplosionSequenceSixEnumerator(Sangretorreta29 self_) => turret = self_;
+
+			public override bool MoveNext()
+			{
+				bool result = default(bool);
+				switch (_state)
+				{
+				default:
+					// The kill count and sound are gated on silence, so overlapping restarts add
+					// no kill while the clip plays.
+					if (!turret.audio.isPlaying)
+					{
+						PuntajeScreen.KillOkTOR = true;
+						Textobalas.Torretas = checked(Textobalas.Torretas + 1);
+						turret.audio.clip = turret.Exploturret;
+						turret.audio.Play();
+					}
+					turret.Explosion.gameObject.active = true;
+					// Clearing the flag before instantiating ensures one pickup per instance.
+					if (turret.CanSpawnHealth)
+					{
+						turret.CanSpawnHealth = false;
+						UnityEngine.Object.Instantiate(turret.Health, turret.transform.position, turret.transform.rotation);
+					}
+					UltimoIman.findUpdate = true;
+					// After two seconds the next step removes canete. That step returns false,
+					// ending the coroutine.
+					result = Yield(2, new WaitForSeconds(2f));
+					break;
+				case 2:
+					UnityEngine.Object.DestroyObject(turret.canete);
+					Yield(1, null);
+					break;
+				case 1:
+					break;
+				}
+				return result;
+			}
+		}
+	}
+}

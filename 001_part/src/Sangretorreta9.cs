@@ -1,0 +1,121 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Boo.Lang;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+/// <summary>
+/// Same as Sangretorreta8, with its own static health. That value is shared by every turret using
+/// this script and is separate from Sangretorreta8's.
+/// </summary>
+[Serializable]
+public class Sangretorreta9 : MonoBehaviour
+{
+	public GameObject chispas;
+
+	public GameObject humonegro;
+
+	public GameObject humonegroacompa;
+
+	public GameObject Electricidad;
+
+	public GameObject humito;
+
+	public GameObject Explosion;
+
+	public AudioClip Exploturret;
+
+	public GameObject canete;
+
+	public GameObject Enemi;
+
+	public GameObject Health;
+
+	public static int liveturret = 100;
+
+	public bool CanSpawnHealth;
+
+	public Sangretorreta9()
+	{
+		CanSpawnHealth = true;
+	}
+
+	public virtual void OnCollisionEnter(Collision collision)
+	{
+		// Score and damage per tag: bala1 20/15, bala3 50/6, Misilplasma 200/50, BalaNuclear
+		// 400/100. Two Misilplasma hits take 100 to 0. Overflow throws.
+		if (RuntimeServices.EqualityOperator(collision.gameObject.tag, "bala1"))
+		{
+			playerscript.Score = checked(playerscript.Score + 20);
+			liveturret = checked(liveturret - 15);
+		}
+		if (RuntimeServices.EqualityOperator(collision.gameObject.tag, "bala3"))
+		{
+			playerscript.Score = checked(playerscript.Score + 50);
+			liveturret = checked(liveturret - 6);
+		}
+		if (RuntimeServices.EqualityOperator(collision.gameObject.tag, "Misilplasma"))
+		{
+			playerscript.Score = checked(playerscript.Score + 200);
+			liveturret = checked(liveturret - 50);
+		}
+		if (RuntimeServices.EqualityOperator(collision.gameObject.tag, "BalaNuclear"))
+		{
+			playerscript.Score = checked(playerscript.Score + 400);
+			liveturret = checked(liveturret - 100);
+		}
+	}
+
+	public virtual void Update()
+	{
+		// Effects are latched on: electricity at 50 or below, sparks and black smoke at 30, light
+		// smoke at 20.
+		if (!(liveturret > 50))
+		{
+			Electricidad.gameObject.active = true;
+		}
+		if (!(liveturret > 30))
+		{
+			chispas.particleEmitter.emit = true;
+			humonegro.particleEmitter.emit = true;
+			humonegroacompa.particleEmitter.emit = true;
+		}
+		if (!(liveturret > 20))
+		{
+			humito.particleEmitter.emit = true;
+		}
+		if (!(liveturret > 0))
+		{
+			StartCoroutine(dieturret());
+		}
+	}
+
+	public virtual IEnumerator dieturret()
+	{
+		// Score and kill count change only when this call finds the AudioSource silent.
+		if (!base.audio.isPlaying)
+		{
+			PuntajeScreen.KillOkTOR = true;
+			Textobalas.Torretas = checked(Textobalas.Torretas + 1);
+			base.audio.clip = Exploturret;
+			base.audio.Play();
+		}
+		Explosion.gameObject.active = true;
+		// Only the first call spawns a pickup.
+		if (CanSpawnHealth)
+		{
+			CanSpawnHealth = false;
+			UnityEngine.Object.Instantiate(Health, base.transform.position, base.transform.rotation);
+		}
+		UltimoIman.findUpdate = true;
+		// The explosion gets two seconds before the object is destroyed.
+		yield return new WaitForSeconds(2f);
+		UnityEngine.Object.DestroyObject(canete);
+	}
+
+	public virtual void Main()
+	{
+	}
+}
