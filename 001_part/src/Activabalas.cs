@@ -44,6 +44,7 @@ public class Activabalas : MonoBehaviour
 		}
 		else if (distance <= this.nDistMax && this.isActive)
 		{
+			this.disparar = true;
 			this.isActive = false;
 		}
 		if (this.disparar)

@@ -52,7 +52,7 @@ public class PlayerShipController : MonoBehaviour
 
 	public void OnGUI()
 	{
-		GUI.Label(new Rect(10, 10, 200, 50), "Score:" + playerScore);
+		GUI.Label(new Rect(10, 10, 200, 50), "Score:" + playerscript.Score);
 		GUI.Label(new Rect(10, 30, 200, 50), "Lives:" + playerlives);
 	}
 

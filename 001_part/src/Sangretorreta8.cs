@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Boo.Lang;
 using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 /// <summary>
 /// Turret health, damage effects and death for this turret. Health is static, so every turret using

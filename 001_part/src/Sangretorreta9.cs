@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Boo.Lang;
 using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 /// <summary>
 /// Same as Sangretorreta8, with its own static health. That value is shared by every turret using

@@ -48,7 +48,7 @@ public class aumentaturbo : MonoBehaviour {
 			}
 		if(acturbo == 3)
 		{
-			turbo = (int)(turbo + 15 * Time.deltaTime);
+			turbo = Mathf.CeilToInt(turbo + 15 * Time.deltaTime);
 			playerbaja.speedanda = 1;
 			playerbaja.maxaceleracion = 2;
 			}
