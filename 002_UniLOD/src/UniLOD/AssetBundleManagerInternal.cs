@@ -78,10 +78,9 @@ namespace UniLOD {
 				OriginalObjects.Add(Key, null);
 				ClonedObjects.Add(Key, new List<DR>());
 				
-				// Only local files can be sized in advance. TrimStart removes leading characters
-				// from the set "file:/", not the exact prefix.
+				// Only local files can be sized in advance.
 				if (LoadCounterActive && Location.StartsWith("file://", StringComparison.InvariantCultureIgnoreCase)) {
-					var fileInfo = new System.IO.FileInfo(Location.TrimStart("file://".ToCharArray()));
+					var fileInfo = new System.IO.FileInfo(new Uri(Location).LocalPath);
 					TotalLoadingSize += fileInfo.Length;
 				}
 				// Outside play mode Update does not run each frame, so loading starts directly

@@ -1178,10 +1178,10 @@ namespace UniLOD
 						int Layer = int.Parse(SceneObjects.Item(y).ChildNodes.Item(17).FirstChild.Value);
 						bool SetCollider = bool.Parse(SceneObjects.Item(y).ChildNodes.Item(18).FirstChild.Value);
 
-						// Only LD0 objects enter the per-level lists and the id dictionary. Every
+						// Only ChangeLOD objects enter the per-level lists and the id dictionary. Every
 						// other type becomes a fade object, and its IndexPos is its index in the
 						// fade list.
-						if(Type2 == LODModelInternal.LODType.LD0)
+						if(Type2 == LODModelInternal.LODType.ChangeLOD)
 						{
 							SceneObject CurrentObject = new SceneObject(Id, Type2, Layer, x, CurrentObjects.Count, Position, Rotation, Scale, 
 							                      PrefabLocation, MeshLocation, MaterialLocation, TexLocation, BumpLocation, PrefabName, MeshName,
@@ -1203,7 +1203,7 @@ namespace UniLOD
 						int Layer = int.Parse(SceneObjects.Item(y).ChildNodes.Item(12).FirstChild.Value);
 						bool SetCollider = bool.Parse(SceneObjects.Item(y).ChildNodes.Item(13).FirstChild.Value);
 
-						if(Type2 == LODModelInternal.LODType.LD0)
+						if(Type2 == LODModelInternal.LODType.ChangeLOD)
 						{
 							SceneObject CurrentObject = new SceneObject(Id, Type2, Layer, x, CurrentObjects.Count, Position, Rotation, Scale, 
 							                      PrefabLocation, MeshLocation, MaterialLocation, TexLocation, BumpLocation, SetCollider, ColliderOnly);
@@ -1238,7 +1238,7 @@ namespace UniLOD
 					int Id = int.Parse(SceneObjects.Item(y).ChildNodes.Item(1).FirstChild.Value);
 					LODModelInternal.LODType Type2 = (LODModelInternal.LODType)System.Int32.Parse(SceneObjects.Item(y).ChildNodes.Item(3).FirstChild.Value);
 
-					if(Type2 == LODModelInternal.LODType.LD0)
+					if(Type2 == LODModelInternal.LODType.ChangeLOD)
 					{
 						SceneObject CurrentObject = Objects[Id];
 

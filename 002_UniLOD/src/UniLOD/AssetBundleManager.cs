@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UniLOD
+{
+	/// <summary>
+	/// The component added by the name "AssetBundleManager"; its behaviour is AssetBundleManagerInternal's.
+	/// </summary>
+	public class AssetBundleManager : AssetBundleManagerInternal
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UniLOD
+{
+	/// <summary>
+	/// The component added by the name "AssetResourceManager"; its behaviour is AssetResourceManagerInternal's.
+	/// </summary>
+	public class AssetResourceManager : AssetResourceManagerInternal
+	{
+	}
+}
