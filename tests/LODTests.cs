@@ -1,0 +1,159 @@
+using System.Linq;
+using UniLOD;
+using UnityEngine;
+using Xunit;
+
+public class LODTests : HostTest
+{
+	/// <summary>A UV sphere with normals, tangents and UVs: rings x segments quads.</summary>
+	internal static Mesh Sphere(int rings, int segments)
+	{
+		int n = (rings + 1) * (segments + 1);
+		Vector3[] v = new Vector3[n];
+		Vector2[] uv = new Vector2[n];
+		Vector4[] t = new Vector4[n];
+		for (int r = 0, i = 0; r <= rings; r++)
+		{
+			for (int s = 0; s <= segments; s++, i++)
+			{
+				float th = Mathf.PI * r / rings, ph = 2f * Mathf.PI * s / segments;
+				v[i] = new Vector3(Mathf.Sin(th) * Mathf.Cos(ph), Mathf.Cos(th), Mathf.Sin(th) * Mathf.Sin(ph));
+				uv[i] = new Vector2((float)s / segments, (float)r / rings);
+				t[i] = new Vector4(-Mathf.Sin(ph), 0f, Mathf.Cos(ph), 1f);
+			}
+		}
+		int[] tris = new int[rings * segments * 6];
+		for (int r = 0, k = 0; r < rings; r++)
+		{
+			for (int s = 0; s < segments; s++)
+			{
+				int a = r * (segments + 1) + s, b = a + segments + 1;
+				tris[k++] = a; tris[k++] = b; tris[k++] = a + 1;
+				tris[k++] = a + 1; tris[k++] = b; tris[k++] = b + 1;
+			}
+		}
+		Mesh m = new Mesh { name = "sphere" };
+		m.vertices = v;
+		m.normals = v;
+		m.tangents = t;
+		m.uv = uv;
+		m.triangles = tris;
+		m.RecalculateBounds();
+		return m;
+	}
+
+	internal static Mesh Quad(string name)
+	{
+		Mesh m = new Mesh { name = name };
+		m.vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f), new Vector3(1f, 1f, 0f) };
+		m.normals = Enumerable.Repeat(Vector3.back, 4).ToArray();
+		m.tangents = Enumerable.Repeat(new Vector4(1f, 0f, 0f, 1f), 4).ToArray();
+		m.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+		m.triangles = new[] { 0, 2, 1, 1, 2, 3 };
+		m.RecalculateBounds();
+		return m;
+	}
+
+	internal static Material Textured(string shader, Color color, int size)
+	{
+		Material m = new Material(Shader.Find(shader)) { name = "mat" };
+		m.color = color;
+		Texture2D tex = new Texture2D(size, size);
+		tex.SetPixels(Enumerable.Repeat(color, size * size).ToArray());
+		m.mainTexture = tex;
+		return m;
+	}
+
+	internal static LODModelInternal Model(string name, Vector3 position, LODModelInternal.LODType type)
+	{
+		GameObject go = Make(name, typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider));
+		go.transform.position = position;
+		LODModelInternal model = (LODModelInternal)go.AddComponent("LODModel");
+		model.Type = type;
+		for (int i = 0; i < LODQualityLevels.Count; i++)
+		{
+			model.SetLODAssets(i, Quad(name + i), Textured("Diffuse", new Color(1f, 0.1f * i, 0f, 1f), 16), i + 1);
+		}
+		go.GetComponent<MeshCollider>().sharedMesh = model.GetLODMeshAsset(0);
+		return model;
+	}
+
+	[Fact]
+	public void ChangeLODShowsLevelMeshMaterialLayerGroupAndCollider()
+	{
+		LODModelInternal model = Model("model", Vector3.zero, LODModelInternal.LODType.ChangeLOD);
+		MeshCollider collider = model.GetComponent<MeshCollider>();
+		model.ChangeLOD(1);
+		Assert.Same(model.GetLODMeshAsset(1), model.MeshFilter.sharedMesh);
+		Assert.Same(model.GetLODMaterialAsset(1), model.MeshRenderer.sharedMaterial);
+		Assert.Equal(2, model.gameObject.layer);
+		Assert.Null(collider.sharedMesh);
+		model.ChangeLOD(0);
+		Assert.Same(model.GetLODMeshAsset(0), collider.sharedMesh);
+
+		LODGroupingInternal group = (LODGroupingInternal)Make("group", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent("LODGrouping");
+		group.Init(7, 1, LODModelInternal.LODType.ChangeLOD, "Diffuse", 0, 64, 64);
+		model.SetLODGroup(group);
+		model.ChangeLOD(1);
+		Assert.False(model.MeshRenderer.enabled);
+		Assert.True(group.MeshRenderer.enabled);
+		model.ChangeLOD(2);
+		Assert.True(model.MeshRenderer.enabled);
+		Assert.False(group.MeshRenderer.enabled);
+
+		LODModelInternal fading = Model("fading", Vector3.zero, LODModelInternal.LODType.FadeObject);
+		fading.ChangeLOD(2);
+		Assert.Same(fading.GetLODMeshAsset(LODQualityLevels.FadeLevel), fading.MeshFilter.sharedMesh);
+	}
+
+	[Fact]
+	public void GroupCombinesModelsIntoOneMeshWithAnAtlas()
+	{
+		LODModelInternal a = Model("a", new Vector3(0f, 0f, 0f), LODModelInternal.LODType.ChangeLOD);
+		LODModelInternal b = Model("b", new Vector3(4f, 0f, 0f), LODModelInternal.LODType.ChangeLOD);
+		a.ChangeLOD(0);
+		b.ChangeLOD(0);
+		LODGroupingInternal group = (LODGroupingInternal)Make("LOD_Group_High", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent("LODGrouping");
+		group.Init(1, 0, LODModelInternal.LODType.ChangeLOD, "Diffuse", 3, 64, 64);
+		group.AddModels(new[] { a, b });
+
+		Mesh combined = group.GetMesh();
+		Assert.Equal(8, combined.vertexCount);
+		Assert.Equal(12, combined.triangles.Length);
+		Assert.Equal(new Vector3(2f, 0f, 0f), group.transform.position);
+		Assert.Equal(new Vector3(-2f, 0f, 0f), combined.vertices[0]);
+		Assert.Equal(new Vector3(3f, 1f, 0f), combined.vertices[7]);
+		Material mat = group.GetMaterial();
+		Assert.Equal("Diffuse", mat.shader.name);
+		Assert.Equal(a.GetLODMaterialAsset(0).color, mat.color);
+		Texture2D atlas = (Texture2D)mat.GetTexture("_MainTex");
+		Assert.True(atlas.width <= 64 && atlas.height <= 64);
+		Vector2[] uv = combined.uv;
+		Vector2 aUV = uv[3], bUV = uv[7];
+		Assert.Equal(a.GetLODMaterialAsset(0).color, atlas.GetPixel((int)(uv[0].x * atlas.width), (int)(uv[0].y * atlas.height)));
+		Assert.Equal(b.GetLODMaterialAsset(0).color, atlas.GetPixel((int)(uv[4].x * atlas.width), (int)(uv[4].y * atlas.height)));
+		Assert.True(aUV.x <= 1f && bUV.x <= 1f && (uv[0] != uv[4]));
+		Assert.Same(combined, group.GetComponent<MeshCollider>().sharedMesh);
+
+		group.RemoveModel(b, false);
+		Assert.Equal(4, group.GetMesh().vertexCount);
+		Assert.Equal(Vector3.zero, group.transform.position);
+	}
+
+	[Fact]
+	public void SimplifyHalvesASphereKeepingVertexAttributes()
+	{
+		Mesh sphere = Sphere(12, 16);
+		Assert.Equal(384, sphere.triangles.Length / 3);
+		Mesh half;
+		Assert.True(MeshSimplify.Simplify(sphere, 192, out half));
+		int triangles = half.triangles.Length / 3;
+		Assert.InRange(triangles, 96, 192);
+		Assert.True(half.vertexCount < sphere.vertexCount);
+		Assert.Equal(half.vertexCount, half.normals.Length);
+		Assert.Equal(half.vertexCount, half.tangents.Length);
+		Assert.Equal(half.vertexCount, half.uv.Length);
+		Assert.All(half.vertices, p => Assert.InRange(p.magnitude, 0.9f, 1.01f));
+		Assert.All(half.normals, n => Assert.InRange(n.magnitude, 0.99f, 1.01f));
+	}
+}
