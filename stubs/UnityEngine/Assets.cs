@@ -21,6 +21,22 @@ namespace UnityEngine
 			s_Bundles.Clear();
 		}
 
+		/// <summary>A fresh copy of an asset, as loading it again from its file gives; a GameObject copy stays out of the scene.</summary>
+		internal static Object Copy(Object o)
+		{
+			GameObject go = o as GameObject;
+			if (go != null)
+			{
+				GameObject copy = Scene.CloneGameObject(go, null);
+				copy.name = go.name;
+				Scene.Detach(copy);
+				return copy;
+			}
+			Object asset = o.CloneAsset();
+			asset.ResetIdentity(asset);
+			return asset;
+		}
+
 		internal static string FullPath(string projectPath)
 		{
 			return Path.GetFullPath(Path.Combine(Directory.GetCurrentDirectory(), projectPath));
@@ -454,9 +470,10 @@ namespace UnityEngine
 		public static void UnloadUnusedAssets() { }
 	}
 
-	/// <summary>A download of a file:// URL, done at once.</summary>
+	/// <summary>A download of a file:// URL: its data is read at once, and the request is done from the next frame.</summary>
 	public sealed class WWW : IAsyncWait, IDisposable
 	{
+		readonly int m_Frame = Time.frameCount;
 		readonly string m_Path;
 		readonly byte[] m_Bytes;
 
@@ -476,7 +493,7 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
+		public bool isDone { get { return Time.frameCount > m_Frame; } }
 		public float progress { get { return 1f; } }
 		public int size { get { return m_Bytes == null ? 0 : m_Bytes.Length; } }
 		public byte[] bytes { get { return m_Bytes; } }
@@ -513,11 +530,11 @@ namespace UnityEngine
 				return null;
 			}
 			Object o;
-			if (m_Objects.TryGetValue(name, out o) && type.IsInstanceOfType(o))
+			if (!m_Objects.TryGetValue(name, out o))
 			{
-				return o;
+				o = m_Objects.Values.FirstOrDefault(v => v.name == name);
 			}
-			return m_Objects.Values.FirstOrDefault(v => v.name == name && type.IsInstanceOfType(v));
+			return o != null && type.IsInstanceOfType(o) ? Assets.Copy(o) : null;
 		}
 
 		public Object Load(string name) { return Load(name, typeof(Object)); }
@@ -538,5 +555,36 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>The editor stand-in's access to the asset store (not Unity API).</summary>
+	public static class AssetStore
+	{
+		public static readonly Dictionary<Object, Object> s_Parents = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+
+		public static void Put(string path, Object o) { Assets.s_Store[path] = o; }
+		public static Object Get(string path) { Object o; return Assets.s_Store.TryGetValue(path, out o) && o ? o : null; }
+		public static bool Remove(string path) { return Assets.s_Store.Remove(path) | Assets.s_Store.Keys.Where(k => k.StartsWith(path + "/")).ToList().Count(k => Assets.s_Store.Remove(k)) > 0; }
+		public static string PathOf(Object o) { return Assets.s_Store.Where(p => ReferenceEquals(p.Value, o)).Select(p => p.Key).FirstOrDefault(); }
+		public static string FullPath(string projectPath) { return Assets.FullPath(projectPath); }
+		public static Object Load(string file) { return File.Exists(file) ? Assets.FromFile(file) : null; }
+		public static void MakeAsset(GameObject go) { Scene.Detach(go); }
+		public static void Destroy(Object o) { Scene.DestroyNow(o); }
+
+		/// <summary>A copy of the object kept as an asset: a GameObject copy stays out of the scene.</summary>
+		public static T Copy<T>(T o) where T : Object { return (T)Assets.Copy(o); }
+
+		public static void PutBundle(string file, Object[] objects)
+		{
+			Dictionary<string, Object> named = new Dictionary<string, Object>();
+			foreach (Object o in objects)
+			{
+				named[o.name] = o;
+			}
+			Assets.s_Bundles[file] = named;
+		}
 	}
 }

@@ -472,6 +472,16 @@ namespace UnityEngine
 			return value;
 		}
 
+		/// <summary>Takes an object and its children out of the scene, as an asset is.</summary>
+		internal static void Detach(GameObject go)
+		{
+			s_Objects.Remove(go);
+			foreach (Transform child in go.transform.m_Children)
+			{
+				Detach(child.gameObject);
+			}
+		}
+
 		internal static void Reset()
 		{
 			foreach (GameObject go in s_Objects.ToArray())

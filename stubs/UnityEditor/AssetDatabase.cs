@@ -1,0 +1,147 @@
+// Stand-in for the Unity editor's asset handling (AssetDatabase, prefabs, BuildPipeline) over the
+// engine stand-in's one store of assets keyed by project path.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace UnityEditor
+{
+	public static class AssetDatabase
+	{
+		/// <summary>Stores the object under the path and writes its file.</summary>
+		public static void CreateAsset(Object asset, string path)
+		{
+			asset.name = Path.GetFileNameWithoutExtension(path);
+			AssetStore.Put(path, asset);
+			string file = AssetStore.FullPath(path);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, asset.GetType().Name + " " + asset.name + "\n");
+		}
+
+		public static Object LoadAssetAtPath(string assetPath, System.Type type)
+		{
+			Object o = AssetStore.Get(assetPath);
+			if (o == null && File.Exists(AssetStore.FullPath(assetPath)))
+			{
+				ImportAsset(assetPath);
+				o = AssetStore.Get(assetPath);
+			}
+			return o != null && type.IsInstanceOfType(o) ? o : null;
+		}
+
+		public static Object[] LoadAllAssetsAtPath(string assetPath)
+		{
+			Object o = LoadAssetAtPath(assetPath, typeof(Object));
+			return o == null ? new Object[0] : new[] { o };
+		}
+
+		public static string GetAssetPath(Object asset)
+		{
+			return AssetStore.PathOf(asset) ?? "";
+		}
+
+		public static bool DeleteAsset(string path)
+		{
+			bool found = AssetStore.Remove(path);
+			string file = AssetStore.FullPath(path);
+			if (Directory.Exists(file))
+			{
+				Directory.Delete(file, true);
+				return true;
+			}
+			if (File.Exists(file))
+			{
+				File.Delete(file);
+				return true;
+			}
+			return found;
+		}
+
+		/// <summary>Imports a .png or .txt file the code wrote.</summary>
+		public static void ImportAsset(string path)
+		{
+			Object o = AssetStore.Load(AssetStore.FullPath(path));
+			if (o != null)
+			{
+				AssetStore.Put(path, o);
+			}
+		}
+
+		public static void Refresh() { }
+		public static void SaveAssets() { }
+	}
+
+	public enum PrefabType { None, Prefab, ModelPrefab, PrefabInstance, ModelPrefabInstance, MissingPrefabInstance, MissingModelPrefabInstance, DisconnectedPrefabInstance, DisconnectedModelPrefabInstance }
+
+	public enum ReplacePrefabOptions { Default = 0, ConnectToPrefab = 1, ReplaceNameBased = 2 }
+
+	public static partial class EditorUtility
+	{
+		/// <summary>An empty prefab asset at the path, filled by ReplacePrefab.</summary>
+		public static Object CreateEmptyPrefab(string path)
+		{
+			GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(path));
+			AssetStore.MakeAsset(prefab);
+			AssetStore.Put(path, prefab);
+			return prefab;
+		}
+
+		/// <summary>Copies the object with its components and children into the prefab asset.</summary>
+		public static GameObject ReplacePrefab(GameObject go, Object targetPrefab, ReplacePrefabOptions options)
+		{
+			string path = AssetStore.PathOf(targetPrefab);
+			GameObject copy = AssetStore.Copy(go);
+			copy.name = Path.GetFileNameWithoutExtension(path);
+			AssetStore.Put(path, copy);
+			((GameObject)targetPrefab).name = copy.name;
+			AssetStore.Destroy(targetPrefab);
+			return copy;
+		}
+
+		public static GameObject ReplacePrefab(GameObject go, Object targetPrefab) { return ReplacePrefab(go, targetPrefab, ReplacePrefabOptions.Default); }
+
+		public static Object InstantiatePrefab(Object target)
+		{
+			GameObject copy = (GameObject)Object.Instantiate(target);
+			copy.name = target.name;
+			AssetStore.s_Parents[copy] = target;
+			return copy;
+		}
+
+		public static Object GetPrefabParent(Object source)
+		{
+			Object parent;
+			return AssetStore.s_Parents.TryGetValue(source, out parent) ? parent : null;
+		}
+
+		public static PrefabType GetPrefabType(Object target)
+		{
+			if (AssetStore.PathOf(target) != null)
+			{
+				return PrefabType.Prefab;
+			}
+			return GetPrefabParent(target) != null ? PrefabType.PrefabInstance : PrefabType.None;
+		}
+	}
+
+	public enum BuildAssetBundleOptions { CollectDependencies = 1, CompleteAssets = 2, DisableWriteTypeTree = 4, DeterministicAssetBundle = 8, UncompressedAssetBundle = 2048 }
+
+	public static class BuildPipeline
+	{
+		/// <summary>Writes the bundle file and keeps its objects for the engine's AssetBundle.</summary>
+		public static bool BuildAssetBundle(Object mainAsset, Object[] assets, string pathName, BuildAssetBundleOptions assetBundleOptions)
+		{
+			Object[] all = new[] { mainAsset }.Concat(assets ?? new Object[0]).Where(o => o != null).ToArray();
+			string file = Path.GetFullPath(pathName);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, "AssetBundle " + string.Join(" ", all.Select(o => o.name)) + "\n");
+			AssetStore.PutBundle(file, all);
+			return true;
+		}
+
+		public static bool BuildAssetBundle(Object mainAsset, Object[] assets, string pathName)
+		{
+			return BuildAssetBundle(mainAsset, assets, pathName, BuildAssetBundleOptions.CollectDependencies | BuildAssetBundleOptions.CompleteAssets);
+		}
+	}
+}
