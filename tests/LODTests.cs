@@ -156,4 +156,35 @@ public class LODTests : HostTest
 		Assert.All(half.vertices, p => Assert.InRange(p.magnitude, 0.9f, 1.01f));
 		Assert.All(half.normals, n => Assert.InRange(n.magnitude, 0.99f, 1.01f));
 	}
+
+	[Fact]
+	public void CombineStaticObjectsAppliesEachTransformAndListsBonesParentFirst()
+	{
+		GameObject a = Make("a", typeof(MeshFilter), typeof(MeshRenderer)), b = Make("b", typeof(MeshFilter), typeof(MeshRenderer));
+		a.GetComponent<MeshFilter>().sharedMesh = Quad("qa");
+		b.GetComponent<MeshFilter>().sharedMesh = Quad("qb");
+		a.renderer.sharedMaterial = Textured("Bumped Diffuse", Color.red, 8);
+		b.renderer.sharedMaterial = Textured("Diffuse", Color.blue, 8);
+		b.transform.position = new Vector3(0f, 0f, 10f);
+		b.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		b.transform.localScale = new Vector3(2f, 2f, 2f);
+		Mesh combined;
+		Texture2D main, bump;
+		Vector3 center;
+		ModelCombine.CombineStatic(new[] { a, b }, 32, 32, out combined, out main, out bump, out center);
+		Assert.Equal(new Vector3(0f, 0f, 5f), center);
+		Assert.Equal(new Vector3(0f, 0f, -5f), combined.vertices[0]);
+		Assert.Equal(new Vector3(0f, 0f, 3f), combined.vertices[5]);
+		Assert.Equal(Vector3.left, combined.normals[4]);
+		Assert.Null(bump);
+		Assert.True(main.width <= 32 && main.height <= 32);
+
+		Transform root = Make("root").transform, arm = Make("arm").transform, hand = Make("hand").transform, leg = Make("leg").transform;
+		arm.parent = root;
+		hand.parent = arm;
+		leg.parent = root;
+		System.Collections.Generic.List<Transform> bones = new System.Collections.Generic.List<Transform> { hand };
+		ModelCombine.GetBoneListFromHierarchy(root, bones);
+		Assert.Equal(new[] { hand, root, arm, hand, leg }, bones);
+	}
 }
