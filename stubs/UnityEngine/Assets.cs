@@ -561,7 +561,7 @@ namespace UnityEngine
 namespace UnityEngine
 {
 	/// <summary>The editor stand-in's access to the asset store (not Unity API).</summary>
-	public static class AssetStore
+	internal static class AssetStore
 	{
 		public static readonly Dictionary<Object, Object> s_Parents = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 
