@@ -67,8 +67,7 @@ namespace UnityEngine
 				GameObject copy = Scene.CloneGameObject(c.gameObject, null);
 				return copy.GetComponents(c.GetType())[Array.IndexOf(c.gameObject.GetComponents(c.GetType()), c)];
 			}
-			Object asset = original.CloneAsset();
-			asset.ResetIdentity(asset);
+			Object asset = Assets.Copy(original);
 			asset.m_Destroyed = false;
 			asset.name = original.name + "(Clone)";
 			return asset;

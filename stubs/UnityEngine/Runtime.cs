@@ -40,13 +40,7 @@ namespace UnityEngine
 			s_Clicks.Clear();
 			s_Entries.Clear();
 			Playing = false;
-			if (ResetHooks != null)
-			{
-				ResetHooks();
-			}
 		}
-
-		internal static event Action ResetHooks;
 
 		public static void SetAxis(string name, float value)
 		{
