@@ -187,4 +187,95 @@ public class LODTests : HostTest
 		ModelCombine.GetBoneListFromHierarchy(root, bones);
 		Assert.Equal(new[] { hand, root, arm, hand, leg }, bones);
 	}
+	/// <summary>Bones from paths such as "root/spine/arm", each parent listed before its children.</summary>
+	static Transform[] Skeleton(params string[] paths)
+	{
+		Transform[] bones = new Transform[paths.Length];
+		for (int i = 0; i < paths.Length; i++)
+		{
+			int cut = paths[i].LastIndexOf('/');
+			bones[i] = Make(paths[i].Substring(cut + 1)).transform;
+			bones[i].parent = cut < 0 ? null : bones[System.Array.IndexOf(paths, paths[i].Substring(0, cut))];
+			bones[i].localPosition = new Vector3(i, 0f, 0f);
+		}
+		return bones;
+	}
+
+	static Matrix4x4[] Poses(Transform[] bones, float skeleton)
+	{
+		return bones.Select((t, i) => Matrix4x4.TRS(new Vector3(skeleton, i, 0f), Quaternion.identity, Vector3.one)).ToArray();
+	}
+
+	/// <summary>A quad whose four vertices all follow one bone.</summary>
+	static Mesh Weighted(Transform[] bones, string bone)
+	{
+		Mesh m = Quad(bone);
+		m.boneWeights = Enumerable.Repeat(new BoneWeight { boneIndex0 = System.Array.FindIndex(bones, b => b.name == bone), weight0 = 1f }, 4).ToArray();
+		m.bindposes = Poses(bones, bones.Length);
+		return m;
+	}
+
+	static SkinnedMeshRenderer Skinned(Transform[] bones, string bone)
+	{
+		SkinnedMeshRenderer smr = Make("skinned", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+		smr.sharedMesh = Weighted(bones, bone);
+		smr.bones = bones;
+		return smr;
+	}
+
+	[Fact]
+	public void CombineSkinnedMovesEachMeshsWeightsOntoTheSharedSkeleton()
+	{
+		Transform[] arms = Skeleton("root", "root/arm"), legs = Skeleton("root", "root/leg");
+		Transform[] shared = { arms[0], legs[1], arms[1] };
+		Matrix4x4[] poses = Poses(shared, 9f);
+		GameObject[] parts = { Skinned(arms, "arm").gameObject, Skinned(legs, "leg").gameObject };
+		Mesh combined;
+		Vector3 center;
+		ModelCombine.CombineSkinned(parts, shared, poses, true, out combined, out center);
+		Assert.Equal(new[] { 2, 2, 2, 2, 1, 1, 1, 1 }, combined.boneWeights.Select(w => w.boneIndex0));
+		Assert.Equal(poses, combined.bindposes);
+
+		ModelCombine.CombineSkinned(parts, null, null, true, out combined, out center);
+		Assert.Equal(Enumerable.Repeat(1, 8), combined.boneWeights.Select(w => w.boneIndex0));
+		Assert.Equal(Poses(arms, 2f), combined.bindposes);
+	}
+
+	[Fact]
+	public void SkeletonsAreJoinedAndSplitByBoneName()
+	{
+		Transform[] a = Skeleton("root", "root/spine", "root/spine/arm"), b = Skeleton("root", "root/spine", "root/leg", "root/tail");
+		Transform[] joined;
+		Matrix4x4[] joinedPoses;
+		ModelCombine.CombineSkeletons(new[] { a, b }, new[] { Poses(a, 1f), Poses(b, 2f) }, out joined, out joinedPoses);
+		Assert.Equal(new[] { "root", "spine", "arm", "leg", "tail" }, joined.Select(t => t.name));
+		Assert.Equal(new[] { Poses(a, 1f)[0], Poses(a, 1f)[1], Poses(a, 1f)[2], Poses(b, 2f)[2], Poses(b, 2f)[3] }, joinedPoses);
+		Assert.Equal(b[2].localPosition, joined[3].localPosition);
+		Assert.Equal(b[0], b[2].parent);
+
+		Mesh[] meshes = { Weighted(b, "leg") };
+		Mesh original = meshes[0];
+		ModelCombine.ReplaceSkeleton(meshes, b, joined, joinedPoses);
+		Assert.Equal(3, meshes[0].boneWeights[0].boneIndex0);
+		Assert.Equal(2, original.boneWeights[0].boneIndex0);
+
+		meshes = new[] { Weighted(a, "arm") };
+		Transform[] moved = ModelCombine.MoveBonesToSkeleton(meshes, a, b, Poses(a, 1f), Poses(b, 2f));
+		Assert.Equal(new[] { a[0], a[1], a[2], b[2], b[3] }, moved);
+		Assert.Equal(a[0], b[3].parent);
+		Assert.Equal(Poses(b, 2f)[3], meshes[0].bindposes[4]);
+
+		a = Skeleton("root", "root/spine", "root/spine/arm");
+		b = Skeleton("root", "root/leg", "root/leg/foot");
+		Transform[] bones;
+		Matrix4x4[] poses;
+		ModelCombine.AddBonesToSkeleton(Skinned(a, "arm"), Skinned(b, "leg"), new[] { b[1] }, new[] { "spine" }, out bones, out poses);
+		Assert.Equal(new[] { a[0], a[1], a[2], b[1], b[2] }, bones);
+		Assert.Equal(a[1], b[1].parent);
+		Assert.Equal(new[] { Poses(a, 3f)[2], Poses(b, 3f)[1], Poses(b, 3f)[2] }, poses.Skip(2));
+
+		ModelCombine.RemoveBonesFromSkeleton(Skinned(a, "arm"), new[] { a[2] }, new[] { "spine" }, out bones, out poses);
+		Assert.Equal(new[] { a[0], a[1] }, bones);
+		Assert.Equal(Poses(a, 3f).Take(2), poses);
+	}
 }

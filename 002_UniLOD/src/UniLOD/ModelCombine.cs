@@ -731,8 +731,9 @@ namespace UniLOD
 					if (!FoundMatch)
 					{
 						// Reparenting removes NChild from N, so the following children shift down
-						// one index and the next one gets skipped by i++.
+						// one index; step back so the next one is not skipped.
 						NChild.parent = O;
+						i--;
 					}
 				}
 			}
