@@ -124,4 +124,70 @@ public class ResourceTests : ProjectTest
 		StandIn.Frame();
 		Assert.False(original);
 	}
+	static string Model(int id, string parent, int type, float z, string mesh, bool collider)
+	{
+		return "<Model><Name>rock</Name><ID>" + id + "</ID><Parents>" + parent + "</Parents><Type>" + type + "</Type><Position>0;0;" + z
+			+ "</Position><Rotation>0;0;0</Rotation><Scale>1;1;1</Scale><Prefab>LOD/rock</Prefab><Mesh>LOD/" + mesh
+			+ "</Mesh><Material>LOD/rockmat</Material><MainTexture></MainTexture><BumpMap></BumpMap><Layer>0</Layer><ColliderRemoved>" + collider + "</ColliderRemoved></Model>";
+	}
+
+	/// <summary>A Resources scene as SaveScene lays it out: the Low level first; two High rocks under one Medium group under one Low group, and a fading bush.</summary>
+	static Camera StreamedScene()
+	{
+		foreach (string level in new[] { "Low", "Medium", "High", "bush" })
+		{
+			AssetDatabase.CreateAsset(LODTests.Quad(level), "Assets/Resources/LOD/" + level + ".asset");
+		}
+		AssetDatabase.CreateAsset(LODTests.Textured("Diffuse", Color.red, 4), "Assets/Resources/LOD/rockmat.mat");
+		GameObject empty = Make("rock");
+		EditorUtility.ReplacePrefab(empty, EditorUtility.CreateEmptyPrefab("Assets/Resources/LOD/rock.prefab"));
+		UnityEngine.Object.DestroyImmediate(empty);
+		Directory.CreateDirectory("Assets/Resources/Scenes");
+		File.WriteAllText("Assets/Resources/Scenes/streamed.txt", "<Scene><SceneType>Resources</SceneType><DefaultLocation></DefaultLocation><Low>" + Model(1, "", 0, 0f, "Low", false)
+			+ "</Low><Medium>" + Model(2, "1", 0, 0f, "Medium", false) + "</Medium><High>" + Model(3, "2", 0, 0f, "High", true) + Model(4, "2", 0, -90f, "High", true)
+			+ Model(9, "", 1, 0f, "bush", false) + "</High></Scene>");
+		File.WriteAllText("Assets/Resources/Scenes/twolevels.txt", "<Scene><SceneType>Resources</SceneType><DefaultLocation></DefaultLocation><Low></Low><High></High></Scene>");
+		return Make("camera", typeof(Camera)).GetComponent<Camera>();
+	}
+
+	static string[] Shown()
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>().Where(r => r.enabled)
+			.Select(r => r.GetComponent<MeshFilter>().sharedMesh.name).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+	}
+
+	[Fact]
+	public void SceneStreamsTheLevelOfEachGroupAndFadesObjectsAsTheCameraMoves()
+	{
+		Camera camera = StreamedScene();
+		SceneManagerInternal scene = Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
+		string[][] expected = { new[] { "High", "High", "bush" }, new[] { "Medium", "bush" }, new[] { "Low" }, new string[0] };
+		float[] distances = { 50f, 150f, 600f, 1500f };
+		for (int i = 0; i < distances.Length; i++)
+		{
+			camera.transform.position = new Vector3(0f, 0f, distances[i]);
+			if (i == 0)
+			{
+				scene.LoadScene("Scenes/streamed", camera, false);
+			}
+			Frames(4);
+			Assert.Equal(expected[i], Shown());
+		}
+		Assert.Equal(0, Count("rock(Clone)"));
+	}
+
+	[Fact]
+	public void ColliderOnlySceneBuildsTheHighLevelsCollidersAndAWrongLevelCountIsRefused()
+	{
+		Camera camera = StreamedScene();
+		SceneManagerInternal scene = Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
+		scene.LoadScene("Scenes/streamed", camera, true);
+		Frames(4);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)));
+		Assert.Equal(new[] { "High", "High" }, UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Cast<MeshCollider>().Select(c => c.sharedMesh.name));
+		Assert.Equal(3, Count("rock(Clone)"));
+
+		Assert.Equal("Error loading scene: Number of LOD levels in the scene file doesn't match with the current number.",
+			Assert.Throws<Exception>(() => scene.LoadScene("Scenes/twolevels", camera, false)).Message);
+	}
 }
