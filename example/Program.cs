@@ -91,5 +91,18 @@ static class Program
 		StandIn.Click("Continue");
 		StandIn.Frame();
 		Console.WriteLine("Log: " + string.Join(" | ", StandIn.Log.Where(l => l.StartsWith("LoadLevel"))));
+
+		// The editor side: a fresh project folder, each UniLOD window opened from its menu item.
+		string project = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unilod-example");
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(project, "Assets"));
+		System.IO.Directory.SetCurrentDirectory(project);
+		foreach (string window in new[] { "Editor", "Creator", "Simplify", "Options", "About" })
+		{
+			StandIn.Reset();
+			UnityEditor.EditorApplication.currentScene = "Assets/Demo.unity";
+			UnityEditor.EditorApplication.ExecuteMenuItem("UniLOD/" + window);
+			UnityEditor.EditorStandIn.Frame();
+			Console.WriteLine("UniLOD/" + window + ": " + string.Join(" | ", StandIn.Drawn.Where(d => d != "").Concat(StandIn.Log)));
+		}
 	}
 }

@@ -300,6 +300,15 @@ namespace UnityEngine
 		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
 	}
 
+	/// <summary>Unity's built-in layer names; the user layers have none here.</summary>
+	public struct LayerMask
+	{
+		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water" };
+
+		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
+		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_Names, layerName); }
+	}
+
 	public static class Physics
 	{
 		/// <summary>The nearest hit of the ray on the enabled colliders of active objects.</summary>

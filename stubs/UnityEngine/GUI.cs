@@ -114,6 +114,14 @@ namespace UnityEngine
 			return result;
 		}
 
+		/// <summary>A field without a label answers to the text drawn just before it.</summary>
+		internal static T Beside<T>(T value)
+		{
+			T result = StandIn.TakeEntry(StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1], value);
+			changed |= !Equals(result, value);
+			return result;
+		}
+
 		public static void Label(Rect position, string text) { Draw(text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Draw(text); }
 		public static void Label(Rect position, Texture image) { Draw(image == null ? "" : image.name); }
@@ -157,6 +165,7 @@ namespace UnityEngine
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Pressed(content.text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Toggled(value, text); }
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Toggled(value, text); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Field<string>(null, text); }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 	}

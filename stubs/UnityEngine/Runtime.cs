@@ -17,6 +17,7 @@ namespace UnityEngine
 		public static bool Playing;
 		internal static readonly Dictionary<string, int> s_Clicks = new Dictionary<string, int>();
 		internal static readonly Dictionary<string, object> s_Entries = new Dictionary<string, object>();
+		internal static event Action s_OnReset;
 
 		/// <summary>One frame of the player loop.</summary>
 		public static void Frame(float deltaTime = 0.02f)
@@ -40,6 +41,10 @@ namespace UnityEngine
 			s_Clicks.Clear();
 			s_Entries.Clear();
 			Playing = false;
+			if (s_OnReset != null)
+			{
+				s_OnReset();
+			}
 		}
 
 		public static void SetAxis(string name, float value)

@@ -406,7 +406,7 @@ namespace UniLOD
 
 					LODModelInternal[] SelectedModelsArray = ModelsToGroupList.ToArray();
 
-					if (ObjectType == LODModelInternal.LODType.HQiLOD) {
+					if (ObjectType == LODModelInternal.LODType.ChangeLOD) {
 						for (int i = QualityLevelActive; i < LODQualityLevels.Count; i++) {
 
 							int GroupLayerValue;
@@ -444,7 +444,7 @@ namespace UniLOD
 							}
 						}
 					} else {
-						// Non-HQiLOD objects are grouped once, at the fade level only.
+						// Non-ChangeLOD objects are grouped once, at the fade level only.
 						LODGroupingInternal Group = CreateGroup(LODQualityLevels.FadeLevel, ObjectType, LayerMask.NameToLayer(SelectedLayersCopy[SelectedLayerCopy]), SelectedShadersCopy[SelectedShaderCopy], ModelsToGroupList.ToArray());
 					}
 				}
@@ -463,7 +463,7 @@ namespace UniLOD
 		private void RemoveFromGroup(int LOD, LODModelInternal Model, bool SkipCombine)
 		{
 			LODGroupingInternal Group;
-			if (Model.Type == LODModelInternal.LODType.HQiLOD) {
+			if (Model.Type == LODModelInternal.LODType.ChangeLOD) {
 				Group = Model.GetLODGroup(LOD);
 			} else {
 				Group = Model.GetLODGroup(LODQualityLevels.FadeLevel);
@@ -1508,7 +1508,7 @@ namespace UniLOD
 								if (ParentNodeChild.IsGroup) {
 									ParentIDList += ParentNodeChild.GetGroup().ID + ";";
 								} else if (ParentNodeChild.IsModel) {
-									ParentIDList += ParentNodeChild.GetModel().GetID(i) + ";";
+									ParentIDList += ParentNodeChild.GetModel().GetID(ParentNodeChild.GetLOD()) + ";";
 								}
 							}
 							ParentIDList = ParentIDList.TrimEnd(';');
@@ -1530,19 +1530,19 @@ namespace UniLOD
 							XmlNode Prefab = XMLDoc.CreateElement("Prefab");
 							// Bundle paths are stored relative to the scene directory, which is
 							// written once as DefaultLocation.
-							Prefab.AppendChild(XMLDoc.CreateTextNode(PrefabAssetBundlePath.TrimStart(SceneDirectory.ToCharArray())));
+							Prefab.AppendChild(XMLDoc.CreateTextNode(PrefabAssetBundlePath.Replace(SceneDirectory, "")));
 
 							XmlNode XMLMesh = XMLDoc.CreateElement("Mesh");
-							XMLMesh.AppendChild(XMLDoc.CreateTextNode(MeshUnityRelativeAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+							XMLMesh.AppendChild(XMLDoc.CreateTextNode(MeshUnityRelativeAssetPath.Replace(SceneDirectory, "")));
 
 							XmlNode XMLMaterial = XMLDoc.CreateElement("Material");
-							XMLMaterial.AppendChild(XMLDoc.CreateTextNode(MaterialAssetBundlePath.TrimStart(SceneDirectory.ToCharArray())));
+							XMLMaterial.AppendChild(XMLDoc.CreateTextNode(MaterialAssetBundlePath.Replace(SceneDirectory, "")));
 
 							XmlNode MainTexture = XMLDoc.CreateElement("MainTexture");
-							MainTexture.AppendChild(XMLDoc.CreateTextNode(MainTexUnityRelativeAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+							MainTexture.AppendChild(XMLDoc.CreateTextNode(MainTexUnityRelativeAssetPath.Replace(SceneDirectory, "")));
 
 							XmlNode BumpMap = XMLDoc.CreateElement("BumpMap");
-							BumpMap.AppendChild(XMLDoc.CreateTextNode(BumpMapUnityRelativeAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+							BumpMap.AppendChild(XMLDoc.CreateTextNode(BumpMapUnityRelativeAssetPath.Replace(SceneDirectory, "")));
 
 							XmlNode XMLPrefabAssetName = XMLDoc.CreateElement("PrefabAssetName");
 							XMLPrefabAssetName.AppendChild(XMLDoc.CreateTextNode(PrefabAssetName));
@@ -1583,7 +1583,7 @@ namespace UniLOD
 
 							XMLQuality.AppendChild(XMLModel);
 						}
-					} else if (Models[j].Type == LODModelInternal.LODType.HQiLOD || (Models[j].Type == LODModelInternal.LODType.FadeObject && i == LODQualityLevels.FadeLevel)) {
+					} else if (Models[j].Type == LODModelInternal.LODType.ChangeLOD || (Models[j].Type == LODModelInternal.LODType.FadeObject && i == LODQualityLevels.FadeLevel)) {
 						//build the model's assets into bundles placed relative to the bundle being built.
 						string CopiedAssetNameKey = Models[j].ParentAssetPath + "_" + LODQualityLevels.GetLevelName(i);
 						string UpdatedMeshAssetPath = "";
@@ -1749,9 +1749,9 @@ namespace UniLOD
 
 						XmlNode XMLParents = XMLDoc.CreateElement("Parents");
 						string ParentIDList = "";
-						// Only HQiLOD models take part in the level chain. Other model types
+						// Only ChangeLOD models take part in the level chain. Other model types
 						// always export an empty Parents value.
-						if (Models[j].Type == LODModelInternal.LODType.HQiLOD) {
+						if (Models[j].Type == LODModelInternal.LODType.ChangeLOD) {
 							// The key must match the one built in DetermineRelationships exactly
 							// (inverted level plus model), or the dictionary lookup throws.
 							Node ParentNode = NodeModelLookup[new KeyValuePair<int, LODModelInternal>(LODQualityLevels.Count-1-i,Models[j])];
@@ -1783,19 +1783,19 @@ namespace UniLOD
 						Scale.AppendChild(XMLDoc.CreateTextNode(EncodeVector(Models[j].transform.localScale)));
 
 						XmlNode Prefab = XMLDoc.CreateElement("Prefab");
-						Prefab.AppendChild(XMLDoc.CreateTextNode(UpdatedPrefabAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+						Prefab.AppendChild(XMLDoc.CreateTextNode(UpdatedPrefabAssetPath.Replace(SceneDirectory, "")));
 
 						XmlNode XMLMesh = XMLDoc.CreateElement("Mesh");
-						XMLMesh.AppendChild(XMLDoc.CreateTextNode(UpdatedMeshAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+						XMLMesh.AppendChild(XMLDoc.CreateTextNode(UpdatedMeshAssetPath.Replace(SceneDirectory, "")));
 
 						XmlNode XMLMaterial = XMLDoc.CreateElement("Material");
-						XMLMaterial.AppendChild(XMLDoc.CreateTextNode(UpdatedMaterialAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+						XMLMaterial.AppendChild(XMLDoc.CreateTextNode(UpdatedMaterialAssetPath.Replace(SceneDirectory, "")));
 
 						XmlNode MainTexture = XMLDoc.CreateElement("MainTexture");
-						MainTexture.AppendChild(XMLDoc.CreateTextNode(UpdatedMainTexAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+						MainTexture.AppendChild(XMLDoc.CreateTextNode(UpdatedMainTexAssetPath.Replace(SceneDirectory, "")));
 
 						XmlNode BumpMap = XMLDoc.CreateElement("BumpMap");
-						BumpMap.AppendChild(XMLDoc.CreateTextNode(UpdatedBumpMapAssetPath.TrimStart(SceneDirectory.ToCharArray())));
+						BumpMap.AppendChild(XMLDoc.CreateTextNode(UpdatedBumpMapAssetPath.Replace(SceneDirectory, "")));
 
 						XmlNode XMLPrefabAssetName = XMLDoc.CreateElement("PrefabAssetName");
 						XMLPrefabAssetName.AppendChild(XMLDoc.CreateTextNode(PrefabAssetName));
@@ -2040,7 +2040,7 @@ namespace UniLOD
 								if (ParentNodeChild.IsGroup) {
 									ParentIDList += ParentNodeChild.GetGroup().ID + ";";
 								} else if (ParentNodeChild.IsModel) {
-									ParentIDList += ParentNodeChild.GetModel().GetID(i) + ";";
+									ParentIDList += ParentNodeChild.GetModel().GetID(ParentNodeChild.GetLOD()) + ";";
 								}
 							}
 							ParentIDList = ParentIDList.TrimEnd(';');
@@ -2096,7 +2096,7 @@ namespace UniLOD
 
 							XMLQuality.AppendChild(XMLModel);
 						}
-					} else if (Models[j].Type == LODModelInternal.LODType.HQiLOD || (Models[j].Type == LODModelInternal.LODType.FadeObject && i == LODQualityLevels.FadeLevel)) {
+					} else if (Models[j].Type == LODModelInternal.LODType.ChangeLOD || (Models[j].Type == LODModelInternal.LODType.FadeObject && i == LODQualityLevels.FadeLevel)) {
 						//copy assets - check to make sure there's not dependencies on their location.
 						string CopiedAssetNameKey = Models[j].ParentAssetPath + "_" + LODQualityLevels.GetLevelName(i);
 						string MeshAssetName = "";
@@ -2261,7 +2261,7 @@ namespace UniLOD
 
 						XmlNode XMLParents = XMLDoc.CreateElement("Parents");
 						string ParentIDList = "";
-						if (Models[j].Type == LODModelInternal.LODType.HQiLOD) {
+						if (Models[j].Type == LODModelInternal.LODType.ChangeLOD) {
 							Node ParentNode = NodeModelLookup[new KeyValuePair<int, LODModelInternal>(LODQualityLevels.Count-1-i,Models[j])];
 							foreach (Node ParentNodeChild in ParentNode.Parents) {
 								if (ParentNodeChild.IsGroup) {

@@ -449,10 +449,9 @@ namespace UniLOD
             // see if resource folder exists, if not create one            
             if(foundPath != "")
             {
-                // removes the start of the path
-                foundPath = foundPath.TrimStart(Application.dataPath.TrimEnd("Assets".ToCharArray()).Replace('/', '\\').ToCharArray());
-                // The trim above uses '\' separators to match FullName on Windows; this converts
-                // the result back to Unity's "/" form.
+                // removes the start of the path, whichever separator FullName uses
+                foundPath = "Assets" + foundPath.Replace('\\', '/').Substring(Application.dataPath.Length);
+                // The result is in Unity's "/" form.
                 foundPath = foundPath.Replace('\\', '/');
             }
             else
