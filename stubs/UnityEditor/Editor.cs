@@ -167,7 +167,8 @@ namespace UnityEditor
 		/// <summary>Runs the static method marked [MenuItem] with that path.</summary>
 		public static bool ExecuteMenuItem(string menuItemPath)
 		{
-			foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()))
+			// The project's scripts: the assemblies built against the editor.
+			foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEditor")).SelectMany(a => a.GetTypes()))
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				{

@@ -319,10 +319,17 @@ namespace UnityEngine
 	{
 		static readonly string[] s_Families = { "Diffuse", "Bumped Diffuse", "Specular", "Bumped Specular", "VertexLit", "Parallax Diffuse", "Parallax Specular", "Decal", "Diffuse Detail" };
 		static readonly string[] s_Prefixes = { "", "Transparent/", "Transparent/Cutout/", "Self-Illumin/", "Reflective/", "Legacy Shaders/" };
+		static readonly Dictionary<string, Shader> s_Found = new Dictionary<string, Shader>();
 		internal string[] m_Properties;
 
+		/// <summary>The one shader of that name, as in Unity.</summary>
 		public static Shader Find(string name)
 		{
+			Shader found;
+			if (s_Found.TryGetValue(name, out found))
+			{
+				return found;
+			}
 			string family = s_Prefixes.Select(p => name.StartsWith(p) ? name.Substring(p.Length) : null).LastOrDefault(f => f != null && s_Families.Contains(f));
 			if (family == null)
 			{
@@ -341,7 +348,7 @@ namespace UnityEngine
 			{
 				props.Add("_Cube");
 			}
-			return new Shader { name = name, m_Properties = props.ToArray() };
+			return s_Found[name] = new Shader { name = name, m_Properties = props.ToArray() };
 		}
 	}
 
