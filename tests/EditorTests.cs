@@ -8,10 +8,15 @@ using Xunit;
 /// <summary>Each test opens a UniLOD window from its menu in a fresh project, in edit mode.</summary>
 public class EditorTests : ProjectTest
 {
+	static int s_Scenes;
+
+	/// <summary>Each test edits a scene of its own, as a newly opened one.</summary>
+	readonly string Scene = "Demo" + ++s_Scenes;
+
 	public EditorTests()
 	{
 		StandIn.Playing = false;
-		EditorApplication.currentScene = "Assets/Demo.unity";
+		EditorApplication.currentScene = "Assets/" + Scene + ".unity";
 	}
 
 	static void Open(string window)
@@ -170,5 +175,104 @@ public class EditorTests : ProjectTest
 		StandIn.Click("Create");
 		EditorStandIn.Frame();
 		Assert.Equal(LODModelInternal.LODType.FadeObject, Asset<GameObject>(LODOptionsInternal.LODPrefabFolder + "/stone.prefab").GetComponent<LODModelInternal>().Type);
+	}
+	/// <summary>The mesh of the one streamed object shown.</summary>
+	static string Shown()
+	{
+		return Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>().Where(r => r.enabled).Single().GetComponent<MeshFilter>().sharedMesh.name;
+	}
+
+	static LODGroupingInternal[] Groups()
+	{
+		return Object.FindObjectsOfType(typeof(LODGroupingInternal)).Cast<LODGroupingInternal>().OrderBy(g => g.LOD).ToArray();
+	}
+
+	/// <summary>Two LOD models selected and grouped from the High level down.</summary>
+	static LODModelInternal[] Grouped()
+	{
+		LODModelInternal[] models = { LODTests.Model("a", Vector3.zero, LODModelInternal.LODType.ChangeLOD), LODTests.Model("b", new Vector3(4f, 0f, 0f), LODModelInternal.LODType.ChangeLOD) };
+		models[0].ParentAssetPath = "Assets/a.prefab";
+		models[1].ParentAssetPath = "Assets/b.prefab";
+		Open("Editor");
+		Selection.transforms = models.Select(m => m.transform).ToArray();
+		EditorStandIn.Frame();
+		StandIn.Click("Group selected");
+		EditorStandIn.Frame();
+		return models;
+	}
+
+	[Fact]
+	public void QualityButtonsSwitchEveryModel()
+	{
+		LODModelInternal a = LODTests.Model("a", Vector3.zero, LODModelInternal.LODType.ChangeLOD), b = LODTests.Model("b", Vector3.one, LODModelInternal.LODType.ChangeLOD);
+		Open("Editor");
+		StandIn.Click("Low");
+		EditorStandIn.Frame();
+		Assert.Same(a.GetLODMeshAsset(2), a.MeshFilter.sharedMesh);
+		Assert.Same(b.GetLODMaterialAsset(2), b.MeshRenderer.sharedMaterial);
+		StandIn.Click("High");
+		EditorStandIn.Frame();
+		Assert.Same(b.GetLODMeshAsset(0), b.MeshFilter.sharedMesh);
+	}
+
+	[Fact]
+	public void GroupSelectedMakesAGroupPerLevelWithSavedAssets()
+	{
+		StandIn.Enter("Grouped main texture size", 64);
+		LODModelInternal[] models = Grouped();
+		LODGroupingInternal[] groups = Groups();
+		Assert.Equal(new[] { "LOD_Group_High", "LOD_Group_Medium", "LOD_Group_Low" }, groups.Select(g => g.name));
+		string folder = "Assets/Resources/Scenes/" + Scene + "/Assets/";
+		foreach (LODGroupingInternal group in groups)
+		{
+			Assert.Equal(8, Asset<Mesh>(folder + group.GetUniqueName() + "_Mesh.asset").vertexCount);
+			Material mat = Asset<Material>(folder + group.GetUniqueName() + "_Mat.mat");
+			Assert.Same(Asset<Texture2D>(folder + group.GetUniqueName() + "_Main.png"), mat.mainTexture);
+			Assert.True(mat.mainTexture.width <= 64);
+		}
+		Assert.True(groups[0].MeshRenderer.enabled && !models[0].MeshRenderer.enabled);
+		Assert.False(groups[1].MeshRenderer.enabled);
+
+		File.Delete(folder + groups[1].GetUniqueName() + "_Mesh.asset");
+		Selection.transforms = new[] { groups[1].transform };
+		StandIn.Click("Recreate selected groups assets");
+		EditorStandIn.Frame();
+		Assert.True(File.Exists(folder + groups[1].GetUniqueName() + "_Mesh.asset"));
+
+		Object.DestroyImmediate(models[1].gameObject);
+		StandIn.Click("Update unregistered changes");
+		EditorStandIn.Frame();
+		Assert.Equal(4, Groups()[0].GetMesh().vertexCount);
+
+		LODModelInternal fading = LODTests.Model("fading", Vector3.zero, LODModelInternal.LODType.FadeObject);
+		EditorStandIn.Frame();
+		Selection.transforms = new[] { models[0].transform, fading.transform };
+		StandIn.Click("Group selected");
+		EditorStandIn.Frame();
+		Assert.Equal("Dialog: Error: You cannot group different LOD type objects.", Dialogs().Last());
+	}
+
+	[Fact]
+	public void FinalizeWritesASceneThatStreamsInPlayMode()
+	{
+		Grouped();
+		StandIn.Click("Finalize");
+		EditorStandIn.Frame();
+		Assert.True(File.Exists("Assets/Resources/Scenes/" + Scene + ".txt"));
+
+		foreach (Object o in Object.FindObjectsOfType(typeof(GameObject)))
+		{
+			Object.DestroyImmediate(o);
+		}
+		StandIn.Playing = true;
+		Camera camera = Make("camera", typeof(Camera)).GetComponent<Camera>();
+		camera.transform.position = new Vector3(2f, 0f, 50f);
+		SceneManagerInternal streamed = Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
+		streamed.LoadScene("Scenes/" + Scene, camera, false);
+		Frames(4);
+		Assert.StartsWith("LOD_Group_High", Shown());
+		camera.transform.position = new Vector3(2f, 0f, 150f);
+		Frames(4);
+		Assert.StartsWith("LOD_Group_Medium", Shown());
 	}
 }
