@@ -176,6 +176,19 @@ public class EditorTests : ProjectTest
 		EditorStandIn.Frame();
 		Assert.Equal(LODModelInternal.LODType.FadeObject, Asset<GameObject>(LODOptionsInternal.LODPrefabFolder + "/stone.prefab").GetComponent<LODModelInternal>().Type);
 	}
+	/// <summary>Play mode in a scene of its own: a camera 50 units in front of the group and a scene manager.</summary>
+	static SceneManagerInternal Play(out Camera camera)
+	{
+		foreach (Object o in Object.FindObjectsOfType(typeof(GameObject)))
+		{
+			Object.DestroyImmediate(o);
+		}
+		StandIn.Playing = true;
+		camera = Make("camera", typeof(Camera)).GetComponent<Camera>();
+		camera.transform.position = new Vector3(2f, 0f, 50f);
+		return Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
+	}
+
 	/// <summary>The mesh of the one streamed object shown.</summary>
 	static string Shown()
 	{
@@ -256,23 +269,33 @@ public class EditorTests : ProjectTest
 	public void FinalizeWritesASceneThatStreamsInPlayMode()
 	{
 		Grouped();
+		Camera camera;
 		StandIn.Click("Finalize");
 		EditorStandIn.Frame();
 		Assert.True(File.Exists("Assets/Resources/Scenes/" + Scene + ".txt"));
 
-		foreach (Object o in Object.FindObjectsOfType(typeof(GameObject)))
-		{
-			Object.DestroyImmediate(o);
-		}
-		StandIn.Playing = true;
-		Camera camera = Make("camera", typeof(Camera)).GetComponent<Camera>();
-		camera.transform.position = new Vector3(2f, 0f, 50f);
-		SceneManagerInternal streamed = Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
+		SceneManagerInternal streamed = Play(out camera);
 		streamed.LoadScene("Scenes/" + Scene, camera, false);
 		Frames(4);
 		Assert.StartsWith("LOD_Group_High", Shown());
 		camera.transform.position = new Vector3(2f, 0f, 150f);
 		Frames(4);
 		Assert.StartsWith("LOD_Group_Medium", Shown());
+	}
+
+	[Fact]
+	public void SaveAsAssetBundlesWritesBundlesThatStreamInPlayMode()
+	{
+		Grouped();
+		EditorStandIn.PanelPath = Application.dataPath + "/Resources/Bundles/level.xml";
+		StandIn.Click("Save as AssetBundles");
+		EditorStandIn.Frame();
+		Assert.True(File.Exists("Assets/Resources/Bundles/level.txt"));
+		Assert.NotEmpty(Directory.GetFiles("Assets/Resources/Bundles/level", "*.unity3d"));
+
+		Camera camera;
+		Play(out camera).LoadScene("Bundles/level", camera, false);
+		Frames(30);
+		Assert.StartsWith("LOD_Group_High", Shown());
 	}
 }

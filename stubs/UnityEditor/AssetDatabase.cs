@@ -89,13 +89,10 @@ namespace UnityEditor
 		/// <summary>Copies the object with its components and children into the prefab asset.</summary>
 		public static GameObject ReplacePrefab(GameObject go, Object targetPrefab, ReplacePrefabOptions options)
 		{
-			string path = AssetStore.PathOf(targetPrefab);
-			GameObject copy = AssetStore.Copy(go);
-			copy.name = Path.GetFileNameWithoutExtension(path);
-			AssetStore.Put(path, copy);
-			((GameObject)targetPrefab).name = copy.name;
-			AssetStore.Destroy(targetPrefab);
-			return copy;
+			GameObject prefab = (GameObject)targetPrefab;
+			AssetStore.Replace(prefab, AssetStore.Copy(go));
+			prefab.name = Path.GetFileNameWithoutExtension(AssetStore.PathOf(prefab));
+			return prefab;
 		}
 
 		public static GameObject ReplacePrefab(GameObject go, Object targetPrefab) { return ReplacePrefab(go, targetPrefab, ReplacePrefabOptions.Default); }

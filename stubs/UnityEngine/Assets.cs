@@ -584,6 +584,24 @@ namespace UnityEngine
 		/// <summary>A copy of the object kept as an asset: a GameObject copy stays out of the scene.</summary>
 		public static T Copy<T>(T o) where T : Object { return (T)Assets.Copy(o); }
 
+		/// <summary>The prefab asset keeps its identity and takes the source's components and children.</summary>
+		public static void Replace(GameObject target, GameObject source)
+		{
+			foreach (Transform child in target.transform.m_Children.ToArray())
+			{
+				Scene.DestroyNow(child.gameObject);
+			}
+			target.m_Components.ForEach(c => c.m_Destroyed = true);
+			target.m_Components.Clear();
+			target.m_Components.AddRange(source.m_Components);
+			target.m_Components.ForEach(c => c.gameObject = target);
+			target.transform = source.transform;
+			target.layer = source.layer;
+			target.tag = source.tag;
+			source.m_Components.Clear();
+			source.m_Destroyed = true;
+		}
+
 		public static void PutBundle(string file, Object[] objects)
 		{
 			Dictionary<string, Object> named = new Dictionary<string, Object>();
