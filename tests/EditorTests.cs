@@ -298,4 +298,24 @@ public class EditorTests : ProjectTest
 		Frames(30);
 		Assert.StartsWith("LOD_Group_High", Shown());
 	}
+
+	[Fact]
+	public void SavedSceneParentsEachEntryOnTheNextLevelsEntry()
+	{
+		LODModelInternal model = LODTests.Model("a", Vector3.zero, LODModelInternal.LODType.ChangeLOD);
+		model.ParentAssetPath = "Assets/a.prefab";
+		LODGroupingInternal group = (LODGroupingInternal)Make("LOD_Group_High", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent("LODGrouping");
+		group.Init(0, 0, LODModelInternal.LODType.ChangeLOD, "Diffuse", 0, 64, 64);
+		group.AddModels(new[] { model });
+		model.SetLODGroup(group);
+		Open("Editor");
+		StandIn.Click("Finalize");
+		EditorStandIn.Frame();
+		System.Xml.XmlDocument scene = new System.Xml.XmlDocument();
+		scene.Load("Assets/Resources/Scenes/" + Scene + ".txt");
+		Assert.Equal(new[] { "SceneType", "DefaultLocation", "Low", "Medium", "High" }, scene.DocumentElement.ChildNodes.Cast<System.Xml.XmlNode>().Select(n => n.Name));
+		Assert.Equal(scene.SelectSingleNode("/Scene/Medium/Model/ID").InnerText, scene.SelectSingleNode("/Scene/High/Model/Parents").InnerText);
+		Assert.Equal(scene.SelectSingleNode("/Scene/Low/Model/ID").InnerText, scene.SelectSingleNode("/Scene/Medium/Model/Parents").InnerText);
+		Assert.Equal("LOD_Group_High_" + group.ID, scene.SelectSingleNode("/Scene/High/Model/Name").InnerText);
+	}
 }
