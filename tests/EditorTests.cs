@@ -93,13 +93,14 @@ public class EditorTests : ProjectTest
 		rock.GetComponent<MeshFilter>().sharedMesh = LODTests.Sphere(16, 16);
 		StandIn.Enter("Object", rock);
 		StandIn.Enter("Name", "stone");
+		StandIn.Enter("Mesh - Low %", 0.25f);
 		EditorStandIn.Frame();
 		StandIn.Click("Create");
 		EditorStandIn.Frame();
 		string folder = LODOptionsInternal.LODMeshFolder + "/stone/";
 		Assert.Null(Asset<Mesh>(folder + "stone_High.asset"));
 		Assert.InRange(Asset<Mesh>(folder + "stone_Medium.asset").triangles.Length / 3, 200, 256);
-		Assert.InRange(Asset<Mesh>(folder + "stone_Low.asset").triangles.Length / 3, 20, 52);
+		Assert.InRange(Asset<Mesh>(folder + "stone_Low.asset").triangles.Length / 3, 100, 128);
 		Assert.True(File.Exists(folder + "stone_Low.asset"));
 
 		StandIn.Enter("Object", rock);
