@@ -86,21 +86,18 @@ namespace UnityEditor
 		/// <summary>Calls a window's message; an exception is logged, as the editor does, and the frame goes on.</summary>
 		internal static void Send(EditorWindow w, string message)
 		{
-			for (Type t = w.GetType(); t != null; t = t.BaseType)
+			MethodInfo m = Scene.Find(w.GetType(), message);
+			if (m == null)
 			{
-				MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m != null)
-				{
-					try
-					{
-						m.Invoke(w, null);
-					}
-					catch (TargetInvocationException e)
-					{
-						Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message);
-					}
-					return;
-				}
+				return;
+			}
+			try
+			{
+				m.Invoke(w, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message);
 			}
 		}
 	}

@@ -109,15 +109,18 @@ namespace UnityEngine
 		internal static T Field<T>(string label, T value)
 		{
 			Draw(label);
-			T result = StandIn.TakeEntry(label, value);
-			changed |= !Equals(result, value);
-			return result;
+			return Answer(label, value);
 		}
 
 		/// <summary>A field without a label answers to the text drawn just before it.</summary>
 		internal static T Beside<T>(T value)
 		{
-			T result = StandIn.TakeEntry(StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1], value);
+			return Answer(StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1], value);
+		}
+
+		static T Answer<T>(string label, T value)
+		{
+			T result = StandIn.TakeEntry(label, value);
 			changed |= !Equals(result, value);
 			return result;
 		}

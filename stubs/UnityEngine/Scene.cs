@@ -52,7 +52,7 @@ namespace UnityEngine
 			}
 		}
 
-		static MethodInfo Find(Type type, string name)
+		internal static MethodInfo Find(Type type, string name)
 		{
 			string key = type.FullName + "." + name;
 			MethodInfo m;

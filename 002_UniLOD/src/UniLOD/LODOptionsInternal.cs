@@ -450,8 +450,8 @@ namespace UniLOD
             if(foundPath != "")
             {
                 // removes the start of the path, whichever separator FullName uses
-                foundPath = "Assets" + foundPath.Replace('\\', '/').Substring(Application.dataPath.Length);
-                // The result is in Unity's "/" form.
+                foundPath = "Assets" + foundPath.Substring(Application.dataPath.Length);
+                // This converts the result to Unity's "/" form.
                 foundPath = foundPath.Replace('\\', '/');
             }
             else
