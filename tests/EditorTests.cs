@@ -177,6 +177,36 @@ public class EditorTests : ProjectTest
 		EditorStandIn.Frame();
 		Assert.Equal(LODModelInternal.LODType.FadeObject, Asset<GameObject>(LODOptionsInternal.LODPrefabFolder + "/stone.prefab").GetComponent<LODModelInternal>().Type);
 	}
+	[Fact]
+	public void CreatorKeepsThePrefabMadeFromAPrefabInstance()
+	{
+		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
+		for (int i = 0; i < 3; i++)
+		{
+			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/crate" + i + ".asset");
+		}
+		GameObject crate = Make("crate", typeof(MeshFilter), typeof(MeshRenderer));
+		crate.GetComponent<MeshFilter>().sharedMesh = meshes[0];
+		crate.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		Object prefab = EditorUtility.CreateEmptyPrefab("Assets/Models/crate.prefab");
+		EditorUtility.ReplacePrefab(crate, prefab);
+		Object.DestroyImmediate(crate);
+		EditorUtility.InstantiatePrefab(prefab);
+		int objects = Object.FindObjectsOfType(typeof(GameObject)).Length;
+
+		Open("Creator");
+		StandIn.Enter("Object", GameObject.Find("crate"));
+		StandIn.Enter("Name", "box");
+		StandIn.Enter("Mesh - Medium", meshes[1]);
+		StandIn.Enter("Mesh - Low", meshes[2]);
+		StandIn.Click("Create");
+		EditorStandIn.Frame();
+		Assert.StartsWith("Dialog: Done", Dialogs().Last());
+		LODModelInternal model = Asset<GameObject>(LODOptionsInternal.LODPrefabFolder + "/box.prefab").GetComponent<LODModelInternal>();
+		Assert.Equal(meshes, Enumerable.Range(0, 3).Select(model.GetLODMeshAsset));
+		Assert.Equal(objects, Object.FindObjectsOfType(typeof(GameObject)).Length);
+	}
+
 	/// <summary>Play mode in a scene of its own: a camera 50 units in front of the group and a scene manager.</summary>
 	static SceneManagerInternal Play(out Camera camera)
 	{

@@ -515,10 +515,10 @@ public class GameTests : HostTest
 		StandIn.SetAxis("Horizontal", 0f);
 
 		GameObject cam = Make("camera", typeof(Camera));
-		cam.transform.position = new Vector3(0f, 10f, -10f);
+		cam.transform.position = new Vector3(10f, 10f, -10f);
 		cam.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 		GameObject ground = Make("ground", typeof(BoxCollider));
-		ground.GetComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+		ground.GetComponent<BoxCollider>().size = new Vector3(30f, 1f, 30f);
 		ground.transform.position = new Vector3(0f, -0.5f, 0f);
 		GameObject walker = Make("walker", typeof(CharacterController), typeof(ClickandGo2));
 		walker.GetComponent<ClickandGo2>().cam = cam.GetComponent<Camera>();
@@ -526,10 +526,15 @@ public class GameTests : HostTest
 		StandIn.MousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		StandIn.HoldKey("Fire1", true);
 		Frames(1);
-		walker.transform.position = new Vector3(0f, 0f, -5f);
+		walker.transform.position = new Vector3(10f, 0f, -5f);
+		StandIn.HoldKey("Fire1", false);
+		Frames(2);
+		StandIn.MousePosition = new Vector3(Screen.width / 2f, Screen.height, 0f);
+		StandIn.HoldKey("Fire1", true);
+		Frames(1);
 		StandIn.HoldKey("Fire1", false);
 		Frames(100);
-		Assert.True(Vector3.Distance(walker.transform.position, Vector3.zero) < 1.1f);
+		Assert.True(Vector3.Distance(walker.transform.position, new Vector3(10f, 0f, 0f)) < 1.1f);
 		walker.SendMessage("OnControllerColliderHit", new ControllerColliderHit { moveDirection = Vector3.zero });
 		Vector3 stopped = walker.transform.position;
 		Frames(5);

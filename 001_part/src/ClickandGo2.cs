@@ -27,8 +27,10 @@ public class ClickandGo2 : MonoBehaviour
 	public virtual void Update()
 	{
 		Ray ray = cam.ScreenPointToRay(Input.mousePosition);
-		if (Input.GetButtonDown("Fire1") && Physics.Raycast(ray, out hit, float.PositiveInfinity))
+		RaycastHit clicked;
+		if (Input.GetButtonDown("Fire1") && Physics.Raycast(ray, out clicked, float.PositiveInfinity))
 		{
+			hit = clicked;
 			ismoving = true;
 		}
 		if (ismoving)

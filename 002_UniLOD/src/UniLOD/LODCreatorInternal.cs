@@ -615,7 +615,7 @@ namespace UniLOD {
                 } else {
                     // A scene object is connected to the new prefab and stays in the scene as its
                     // instance.
-                    Object = EditorUtility.ReplacePrefab(Object, PrefabAsset, ReplacePrefabOptions.ConnectToPrefab);
+                    EditorUtility.ReplacePrefab(Object, PrefabAsset, ReplacePrefabOptions.ConnectToPrefab);
                 }
             } else {
                 UnityEngine.Object ReplacePrefab = null;
