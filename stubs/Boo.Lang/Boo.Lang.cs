@@ -108,11 +108,6 @@ namespace Boo.Lang.Runtime
 			return lhs + rhs;
 		}
 
-		public static string op_Addition(string lhs, object rhs)
-		{
-			return lhs + rhs;
-		}
-
 		public static string op_Addition(string lhs, string rhs)
 		{
 			return lhs + rhs;

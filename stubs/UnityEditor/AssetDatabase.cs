@@ -68,7 +68,6 @@ namespace UnityEditor
 		}
 
 		public static void Refresh() { }
-		public static void SaveAssets() { }
 	}
 
 	public enum PrefabType { None, Prefab, ModelPrefab, PrefabInstance, ModelPrefabInstance, MissingPrefabInstance, MissingModelPrefabInstance, DisconnectedPrefabInstance, DisconnectedModelPrefabInstance }

@@ -121,11 +121,6 @@ namespace UnityEditor
 			return w;
 		}
 
-		public static T GetWindow<T>() where T : EditorWindow
-		{
-			return (T)GetWindow(typeof(T));
-		}
-
 		public void Show()
 		{
 			if (!EditorStandIn.s_Windows.Contains(this))
@@ -135,13 +130,6 @@ namespace UnityEditor
 		}
 
 		public void Repaint() { }
-
-		public void Close()
-		{
-			EditorStandIn.s_Windows.Remove(this);
-			EditorStandIn.Send(this, "OnDisable");
-			EditorStandIn.Send(this, "OnDestroy");
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -159,7 +147,6 @@ namespace UnityEditor
 	{
 		public static string currentScene = "";
 		public static bool isPaused;
-		public static bool isPlaying { get { return Application.isPlaying; } }
 
 		/// <summary>Runs the static method marked [MenuItem] with that path.</summary>
 		public static bool ExecuteMenuItem(string menuItemPath)
@@ -237,7 +224,6 @@ namespace UnityEditor
 	public static class EditorPrefs
 	{
 		public static bool HasKey(string key) { return EditorStandIn.s_Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { EditorStandIn.s_Prefs.Remove(key); }
 		public static void SetBool(string key, bool value) { EditorStandIn.s_Prefs[key] = value; }
 		public static void SetInt(string key, int value) { EditorStandIn.s_Prefs[key] = value; }
 		public static void SetString(string key, string value) { EditorStandIn.s_Prefs[key] = value; }

@@ -92,25 +92,18 @@ namespace UnityEngine
 
 		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 		public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public void SetPixel(int x, int y, Color c) { m_Pixels[y * width + x] = c; }
 
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != m_Pixels.Length)
 			{
-				throw new ArgumentException("Texture2D.SetPixels: size of data to be filled was larger than the size of data available");
+				throw new ArgumentException("SetPixels needs one colour per pixel of the texture.");
 			}
 			m_Pixels = (Color[])colors.Clone();
 		}
 
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
 
 		/// <summary>Resizing keeps no content, as Unity's does.</summary>
 		public bool Resize(int width, int height)
@@ -311,7 +304,6 @@ namespace UnityEngine
 		}
 
 		public string text { get; private set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	/// <summary>Unity's built-in shaders by name, each with the properties it has.</summary>
@@ -428,7 +420,6 @@ namespace UnityEngine
 			set { m_Materials = (Material[])value.Clone(); }
 		}
 
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 	}
 
@@ -486,25 +477,16 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			m_Path = new Uri(url).LocalPath;
 			if (File.Exists(m_Path))
 			{
 				m_Bytes = File.ReadAllBytes(m_Path);
 			}
-			else
-			{
-				error = "Couldn't open file " + m_Path;
-			}
 		}
 
-		public string url { get; private set; }
-		public string error { get; private set; }
 		public bool isDone { get { return Time.frameCount > m_Frame; } }
 		public float progress { get { return 1f; } }
 		public int size { get { return m_Bytes == null ? 0 : m_Bytes.Length; } }
-		public byte[] bytes { get { return m_Bytes; } }
-		public string text { get { return m_Bytes == null ? "" : System.Text.Encoding.UTF8.GetString(m_Bytes); } }
 
 		public AssetBundle assetBundle
 		{
@@ -528,8 +510,6 @@ namespace UnityEngine
 			m_Objects = objects;
 		}
 
-		public Object mainAsset { get { return m_Objects.Values.FirstOrDefault(); } }
-
 		public Object Load(string name, Type type)
 		{
 			if (m_Destroyed)
@@ -543,8 +523,6 @@ namespace UnityEngine
 			}
 			return o != null && type.IsInstanceOfType(o) ? Assets.Copy(o) : null;
 		}
-
-		public Object Load(string name) { return Load(name, typeof(Object)); }
 
 		public AssetBundleRequest LoadAsync(string name, Type type)
 		{
@@ -561,7 +539,6 @@ namespace UnityEngine
 	{
 		public Object asset { get; internal set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 	}
 }
 
@@ -579,7 +556,6 @@ namespace UnityEngine
 		public static string FullPath(string projectPath) { return Assets.FullPath(projectPath); }
 		public static Object Load(string file) { return File.Exists(file) ? Assets.FromFile(file) : null; }
 		public static void MakeAsset(GameObject go) { Scene.Detach(go); }
-		public static void Destroy(Object o) { Scene.DestroyNow(o); }
 
 		/// <summary>A copy of the object kept as an asset: a GameObject copy stays out of the scene.</summary>
 		public static T Copy<T>(T o) where T : Object { return (T)Assets.Copy(o); }

@@ -9,13 +9,10 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public float length { get; private set; }
-		public int samples { get; private set; }
-		public int channels { get; private set; }
-		public int frequency { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
 		}
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -71,17 +68,6 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
-		public int particleCount { get; private set; }
-
-		public void Emit()
-		{
-			particleCount++;
-		}
-
-		public void Emit(int count)
-		{
-			particleCount += count;
-		}
 	}
 
 	public sealed class Light : Behaviour
@@ -94,23 +80,13 @@ namespace UnityEngine
 	public sealed class Rigidbody : Component
 	{
 		public bool freezeRotation;
-		public bool isKinematic;
 		public bool useGravity = true;
 		public float mass = 1f;
-		public Vector3 velocity;
-
-		public void AddForce(Vector3 force)
-		{
-			velocity += force / mass * Time.deltaTime;
-		}
 	}
 
 	public sealed class ConstantForce : Behaviour
 	{
-		public Vector3 force;
 		public Vector3 relativeForce;
-		public Vector3 torque;
-		public Vector3 relativeTorque;
 	}
 
 	public class GUIElement : Behaviour
@@ -120,7 +96,6 @@ namespace UnityEngine
 
 	public sealed class GUITexture : GUIElement
 	{
-		public Texture texture;
 		public Rect pixelInset;
 	}
 
@@ -170,13 +145,11 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		/// <summary>The collider's box in its own space.</summary>
 		internal virtual Bounds LocalBounds { get { return new Bounds(Vector3.zero, Vector3.one); } }
@@ -225,13 +198,6 @@ namespace UnityEngine
 		internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
 	}
 
-	public sealed class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
-	}
-
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -242,7 +208,6 @@ namespace UnityEngine
 		public Vector3 center;
 		float m_FallSpeed;
 		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
 		internal override Bounds LocalBounds { get { return new Bounds(center, new Vector3(radius * 2f, height, radius * 2f)); } }
 
 		/// <summary>Moves the transform; y = 0 is the ground, which stops a fall.</summary>
@@ -255,7 +220,6 @@ namespace UnityEngine
 				p.y = 0f;
 				flags = CollisionFlags.Below;
 			}
-			velocity = Time.deltaTime > 0f ? (p - transform.position) / Time.deltaTime : Vector3.zero;
 			transform.position = p;
 			isGrounded = flags == CollisionFlags.Below;
 			return flags;
@@ -274,8 +238,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	/// <summary>A collision the host builds and sends with OnCollisionEnter/OnCollisionStay.</summary>
@@ -284,20 +246,11 @@ namespace UnityEngine
 		public GameObject gameObject { get; set; }
 		public Vector3 relativeVelocity { get; set; }
 		public ContactPoint[] contacts { get; set; }
-		public Transform transform { get { return gameObject == null ? null : gameObject.transform; } }
-		public Collider collider { get { return gameObject == null ? null : gameObject.GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return gameObject == null ? null : gameObject.GetComponent<Rigidbody>(); } }
 	}
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller { get; set; }
-		public Collider collider { get; set; }
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public Vector3 moveDirection { get; set; }
-		public float moveLength { get; set; }
-		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
 	}
 
 	/// <summary>Unity's built-in layer names; the user layers have none here.</summary>
@@ -327,10 +280,5 @@ namespace UnityEngine
 			}
 			return found;
 		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance); }
 	}
 }

@@ -7,24 +7,7 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public string name = "";
-		public int fontSize;
-		public bool wordWrap;
 
-		public GUIStyle()
-		{
-		}
-
-		public GUIStyle(GUIStyle other)
-		{
-			if (other != null)
-			{
-				name = other.name;
-				fontSize = other.fontSize;
-				wordWrap = other.wordWrap;
-			}
-		}
-
-		public static implicit operator GUIStyle(string name) { return new GUIStyle { name = name }; }
 	}
 
 	public sealed class GUISkin : Object
@@ -34,29 +17,6 @@ namespace UnityEngine
 		public GUIStyle label = new GUIStyle { name = "label" };
 		public GUIStyle button = new GUIStyle { name = "button" };
 		public GUIStyle textField = new GUIStyle { name = "textfield" };
-	}
-
-	public class GUIContent
-	{
-		public string text;
-		public Texture image;
-		public string tooltip;
-
-		public GUIContent(string text)
-		{
-			this.text = text;
-		}
-
-		public GUIContent(Texture image)
-		{
-			this.image = image;
-		}
-
-		public GUIContent(string text, string tooltip)
-		{
-			this.text = text;
-			this.tooltip = tooltip;
-		}
 	}
 
 	public sealed class GUILayoutOption
@@ -126,50 +86,23 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { Draw(text); }
-		public static void Label(Rect position, string text, GUIStyle style) { Draw(text); }
-		public static void Label(Rect position, Texture image) { Draw(image == null ? "" : image.name); }
-		public static void Box(Rect position, string text) { Draw(text); }
 		public static bool Button(Rect position, string text) { return Pressed(text); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return Pressed(text); }
-		public static bool Toggle(Rect position, bool value, string text) { return Toggled(value, text); }
-		public static string TextField(Rect position, string text) { return Field<string>(null, text); }
-		public static void DrawTexture(Rect position, Texture image) { Draw(image == null ? "" : image.name); }
 	}
 
 	public static class GUILayout
 	{
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-		public static GUILayoutOption MinWidth(float width) { return new GUILayoutOption(); }
-		public static GUILayoutOption MaxWidth(float width) { return new GUILayoutOption(); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
-		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
 
-		public static void BeginArea(Rect screenRect) { }
 		public static void BeginArea(Rect screenRect, GUIStyle style) { }
 		public static void EndArea() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-		public static void EndScrollView() { }
-		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
 
 		public static void Label(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Draw(text); }
 		public static void Label(Texture image, params GUILayoutOption[] options) { GUI.Draw(image == null ? "" : image.name); }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { GUI.Draw(content.text ?? (content.image == null ? "" : content.image.name)); }
-		public static void Box(string text, params GUILayoutOption[] options) { GUI.Draw(text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Pressed(content.text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Toggled(value, text); }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Toggled(value, text); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Field<string>(null, text); }
-		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 	}
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
 					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
 					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
 					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+					default: throw new IndexOutOfRangeException("A 4x4 matrix has no element " + index + ".");
 				}
 			}
 			set
@@ -37,7 +37,7 @@ namespace UnityEngine
 					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
 					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
 					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+					default: throw new IndexOutOfRangeException("A 4x4 matrix has no element " + index + ".");
 				}
 			}
 		}
@@ -194,7 +194,6 @@ namespace UnityEngine
 	public struct CombineInstance
 	{
 		public Mesh mesh { get; set; }
-		public int subMeshIndex { get; set; }
 		public Matrix4x4 transform { get; set; }
 	}
 
@@ -204,8 +203,6 @@ namespace UnityEngine
 		Vector3[] m_Normals = new Vector3[0];
 		Vector4[] m_Tangents = new Vector4[0];
 		Vector2[] m_UV = new Vector2[0];
-		Vector2[] m_UV2 = new Vector2[0];
-		Color[] m_Colors = new Color[0];
 		BoneWeight[] m_BoneWeights = new BoneWeight[0];
 		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
 		List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
@@ -217,8 +214,6 @@ namespace UnityEngine
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
 		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = (Vector4[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
-		public Vector2[] uv2 { get { return (Vector2[])m_UV2.Clone(); } set { m_UV2 = (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
 		public BoneWeight[] boneWeights { get { return (BoneWeight[])m_BoneWeights.Clone(); } set { m_BoneWeights = (BoneWeight[])value.Clone(); } }
 		public Matrix4x4[] bindposes { get { return (Matrix4x4[])m_Bindposes.Clone(); } set { m_Bindposes = (Matrix4x4[])value.Clone(); } }
 		public int vertexCount { get { return m_Vertices.Length; } }
@@ -262,8 +257,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public int[] GetTriangles(int submesh) { return (int[])m_SubMeshes[submesh].Clone(); }
-
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (Check(triangles))
@@ -279,8 +272,6 @@ namespace UnityEngine
 			m_Normals = new Vector3[0];
 			m_Tangents = new Vector4[0];
 			m_UV = new Vector2[0];
-			m_UV2 = new Vector2[0];
-			m_Colors = new Color[0];
 			m_BoneWeights = new BoneWeight[0];
 			m_SubMeshes = new List<int[]> { new int[0] };
 		}
@@ -295,12 +286,12 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		/// <summary>Merges each instance's mesh (or one submesh of it) through its matrix.</summary>
+		/// <summary>Merges the first submesh of each instance's mesh through its matrix.</summary>
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			List<Vector3> v = new List<Vector3>(), n = new List<Vector3>();
 			List<Vector4> t = new List<Vector4>();
-			List<Vector2> uv = new List<Vector2>(), uv2 = new List<Vector2>();
+			List<Vector2> uv = new List<Vector2>();
 			List<int[]> subs = new List<int[]>();
 			List<int> merged = new List<int>();
 			foreach (CombineInstance ci in combine)
@@ -316,8 +307,7 @@ namespace UnityEngine
 				n.AddRange(Fill(m.m_Normals, m.vertexCount).Select(p => mat.MultiplyVector(p).normalized));
 				t.AddRange(Fill(m.m_Tangents, m.vertexCount).Select(p => { Vector3 d = mat.MultiplyVector(p).normalized; return new Vector4(d.x, d.y, d.z, p.w); }));
 				uv.AddRange(Fill(m.m_UV, m.vertexCount));
-				uv2.AddRange(Fill(m.m_UV2, m.vertexCount));
-				int[] tris = m.m_SubMeshes[Math.Min(ci.subMeshIndex, m.subMeshCount - 1)].Select(i => i + offset).ToArray();
+				int[] tris = m.m_SubMeshes[0].Select(i => i + offset).ToArray();
 				if (mergeSubMeshes)
 				{
 					merged.AddRange(tris);
@@ -332,7 +322,6 @@ namespace UnityEngine
 			m_Normals = n.ToArray();
 			m_Tangents = t.ToArray();
 			m_UV = uv.ToArray();
-			m_UV2 = uv2.ToArray();
 			m_SubMeshes = mergeSubMeshes ? new List<int[]> { merged.ToArray() } : subs;
 			if (m_SubMeshes.Count == 0)
 			{
@@ -342,7 +331,6 @@ namespace UnityEngine
 		}
 
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
-		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 
 		static IEnumerable<T> Fill<T>(T[] values, int count)
 		{
@@ -360,41 +348,17 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-
-		/// <summary>The first read of mesh makes the filter's own copy of a shared mesh.</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh != null && !m_Owned)
-				{
-					sharedMesh = (Mesh)Instantiate(sharedMesh);
-					m_Owned = true;
-				}
-				return sharedMesh;
-			}
-			set
-			{
-				sharedMesh = value;
-				m_Owned = true;
-			}
-		}
-
-		bool m_Owned;
 	}
 
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
-		public bool updateWhenOffscreen;
 	}
 
 	public sealed class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		internal override Bounds LocalBounds
 		{

@@ -8,7 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 
@@ -18,7 +17,6 @@ namespace UnityEngine
 		readonly int m_ID = ++s_NextID;
 		internal bool m_Destroyed;
 		public virtual string name { get; set; } = "";
-		public HideFlags hideFlags;
 
 		public int GetInstanceID() { return m_ID; }
 		public override int GetHashCode() { return m_ID; }
@@ -97,11 +95,9 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { Scene.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Scene.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object FindObjectOfType(Type type)
 		{
@@ -137,9 +133,6 @@ namespace UnityEngine
 			}
 			return (Object[])typed;
 		}
-
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 	}
 
 	public sealed class GameObject : Object
@@ -177,7 +170,6 @@ namespace UnityEngine
 		public Transform transform { get; internal set; }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -188,7 +180,6 @@ namespace UnityEngine
 
 		public bool active
 		{
-			get { return activeInHierarchy; }
 			set { SetActive(value); }
 		}
 
@@ -200,18 +191,6 @@ namespace UnityEngine
 			}
 			m_ActiveSelf = value;
 			if (value && activeInHierarchy)
-			{
-				Scene.AwakeHierarchy(this);
-			}
-		}
-
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in transform.GetComponentsInChildren(typeof(Transform), true))
-			{
-				t.gameObject.m_ActiveSelf = state;
-			}
-			if (state && activeInHierarchy)
 			{
 				Scene.AwakeHierarchy(this);
 			}
@@ -244,7 +223,7 @@ namespace UnityEngine
 			Type type = Scene.FindType(className);
 			if (type == null)
 			{
-				Debug.LogError("Can't add script behaviour " + className + ". The script class can't be found.");
+				Debug.LogError("No component class named " + className + " to add.");
 				return null;
 			}
 			return AddComponent(type);
@@ -263,46 +242,12 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { Type t = Scene.FindType(type); return t == null ? null : GetComponent(t); }
 
 		public Component[] GetComponents(Type type)
 		{
 			return Typed(type, m_Components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed));
 		}
 
-		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
-
-		public Component GetComponentInChildren(Type type)
-		{
-			Component[] all = GetComponentsInChildren(type, false);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> found = new List<Component>();
-			Collect(this, type, includeInactive, found);
-			return Typed(type, found);
-		}
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return (T[])GetComponentsInChildren(typeof(T), false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return (T[])GetComponentsInChildren(typeof(T), includeInactive); }
-
-		static void Collect(GameObject go, Type type, bool includeInactive, List<Component> found)
-		{
-			if (!includeInactive && !go.activeInHierarchy)
-			{
-				return;
-			}
-			found.AddRange(go.m_Components.Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed));
-			foreach (Transform child in go.transform.m_Children.ToArray())
-			{
-				Collect(child.gameObject, type, includeInactive, found);
-			}
-		}
 
 		internal static Component[] Typed(Type type, IEnumerable<Component> items)
 		{
@@ -324,12 +269,11 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				Debug.LogError("No script on " + name + " takes the message " + methodName + ".");
 			}
 		}
 
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
 		{
@@ -349,8 +293,6 @@ namespace UnityEngine
 			return Scene.s_Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 		}
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Scene.s_Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
@@ -362,9 +304,7 @@ namespace UnityEngine
 		public Light light { get { return GetComponent<Light>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public ConstantForce constantForce { get { return GetComponent<ConstantForce>(); } }
 	}
 
@@ -379,35 +319,18 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_GameObject.transform; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return m_GameObject.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return m_GameObject.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type type) { return m_GameObject.GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return m_GameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, value, options); }
 
-		public Renderer renderer { get { return m_GameObject.renderer; } }
 		public AudioSource audio { get { return m_GameObject.audio; } }
 		public ParticleEmitter particleEmitter { get { return m_GameObject.particleEmitter; } }
 		public Light light { get { return m_GameObject.light; } }
 		public Camera camera { get { return m_GameObject.camera; } }
 		public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
-		public Collider collider { get { return m_GameObject.collider; } }
 		public GUITexture guiTexture { get { return m_GameObject.guiTexture; } }
-		public GUIText guiText { get { return m_GameObject.guiText; } }
 		public ConstantForce constantForce { get { return m_GameObject.constantForce; } }
 	}
 
@@ -424,27 +347,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Scene.s_Invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, time = Time.time + time, repeat = -1f });
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Scene.s_Invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, time = Time.time + time, repeat = repeatRate });
-		}
-
-		public void CancelInvoke()
-		{
-			Scene.s_Invokes.RemoveAll(i => i.target == (object)this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Scene.s_Invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Scene.s_Invokes.Any(i => i.target == (object)this && i.method == methodName);
+			Scene.s_Invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, time = Time.time + time });
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -455,17 +358,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine_Auto(IEnumerator routine)
 		{
 			return Scene.StartCoroutine(this, routine);
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			return Scene.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
-		}
-
-		public void StopAllCoroutines()
-		{
-			Scene.s_Coroutines.RemoveAll(c => c.owner == this);
 		}
 
 		public static void print(object message)
@@ -503,7 +395,4 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's runtime services (Time, Input, Screen, Application, Debug, PlayerPrefs, Random,
-// the script attributes) and the host-side StandIn calls that drive them.
+// Stand-in for Unity's runtime services (Time, Input, Screen, Application, Debug, PlayerPrefs, the
+// script attributes) and the host-side StandIn calls that drive them.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -117,7 +117,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 
 		internal static void Advance(float step)
 		{
@@ -174,7 +173,6 @@ namespace UnityEngine
 			return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetKey(string name) { return s_HeldSince.ContainsKey(name); }
 
 		public static bool GetKeyDown(string name)
@@ -187,10 +185,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return GetKeyDown(KeyName(key)); }
 		public static bool GetButton(string buttonName) { return GetKey(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return GetKeyDown(buttonName); }
-		public static bool GetMouseButton(int button) { return GetKey("mouse " + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown("mouse " + button); }
 		public static Vector3 mousePosition { get { return StandIn.MousePosition; } }
-		public static bool anyKey { get { return s_HeldSince.Count > 0; } }
 	}
 
 	public static class Screen
@@ -201,25 +196,14 @@ namespace UnityEngine
 		public static bool lockCursor;
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, LinuxPlayer }
-
 	public static class Application
 	{
-		public static int loadedLevel { get; private set; }
 		public static bool isPlaying { get { return StandIn.Playing; } }
-		public static bool isEditor { get { return true; } }
 		public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Assets"); } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
 		public static void LoadLevel(int index)
 		{
-			loadedLevel = index;
 			StandIn.Log.Add("LoadLevel " + index);
-		}
-
-		public static void LoadLevel(string name)
-		{
-			StandIn.Log.Add("LoadLevel " + name);
 		}
 
 		public static void Quit()
@@ -231,13 +215,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { StandIn.Log.Add(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { StandIn.Log.Add("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { StandIn.Log.Add("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 	}
 
 	public static class PlayerPrefs
@@ -246,25 +225,12 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { s_Values[key] = value; }
-		public static void SetFloat(string key, float value) { s_Values[key] = value; }
 		public static void SetString(string key, string value) { s_Values[key] = value; }
 		public static int GetInt(string key, int defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static string GetString(string key, string defaultValue) { object v; return s_Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static void DeleteKey(string key) { s_Values.Remove(key); }
 		public static void DeleteAll() { s_Values.Clear(); }
-		public static void Save() { }
-	}
-
-	public static class Random
-	{
-		static System.Random s_Random = new System.Random(0);
-		public static float value { get { return (float)s_Random.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (max - min) * value; }
-		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -279,17 +245,5 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName) { }
-	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 			internal MonoBehaviour target;
 			internal string method;
 			internal float time;
-			internal float repeat;
 		}
 
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -278,14 +277,7 @@ namespace UnityEngine
 				}
 				else if (i.time <= Time.time + 1e-5f && i.target.gameObject.activeInHierarchy)
 				{
-					if (i.repeat > 0f)
-					{
-						i.time += i.repeat;
-					}
-					else
-					{
-						s_Invokes.Remove(i);
-					}
+					s_Invokes.Remove(i);
 					Guarded(i.target, i.method);
 				}
 			}
@@ -384,7 +376,6 @@ namespace UnityEngine
 			go.name = source.name;
 			go.tag = source.tag;
 			go.layer = source.layer;
-			go.hideFlags = source.hideFlags;
 			go.isStatic = source.isStatic;
 			if (!source.activeSelf)
 			{
@@ -429,7 +420,7 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					if (!engine && !f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0)
+					if (!engine && !f.IsPublic)
 					{
 						continue;
 					}
