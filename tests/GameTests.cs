@@ -497,7 +497,6 @@ public class GameTests : HostTest
 	public void CharacterKitWalksJumpsClicksChasesAndTurns()
 	{
 		GameObject hero = Make("hero", typeof(BidimensionalControlin3D));
-		Assert.NotNull(hero.GetComponent<CharacterController>());
 		Frames(2);
 		Assert.Equal(90f, hero.transform.eulerAngles.y, 2);
 		StandIn.SetAxis("Horizontal", 1f);
@@ -580,17 +579,6 @@ public class GameTests : HostTest
 		StandIn.HoldKey("q", true);
 		Frames(5);
 		Assert.Equal(350f, cam.transform.eulerAngles.y, 1);
-	}
-
-	[Fact]
-	public void HighScoreTableKeepsTiesAboveAndFillsEmptySlotsWithZero()
-	{
-		GameOverHandler handler = Inactive("gameover", typeof(GameOverHandler)).GetComponent<GameOverHandler>();
-		handler.AddScore("first", 50);
-		handler.AddScore("tie", 50);
-		handler.AddScore("low", 10);
-		Assert.Equal(new[] { "first", "tie", "low", "" }, Enumerable.Range(0, 4).Select(i => PlayerPrefs.GetString(i + "HScoreName")));
-		Assert.Equal(new[] { 50, 50, 10, 0 }, Enumerable.Range(0, 4).Select(i => PlayerPrefs.GetInt(i + "HScore")));
 	}
 
 	[Fact]

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Raised when a turret dies, so the target lock looks for a new enemy.
+/// Raised when a turret dies.
 /// </summary>
 [Serializable]
 public class UltimoIman : MonoBehaviour

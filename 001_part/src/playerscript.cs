@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The player's score, added to by every enemy that is destroyed and stored by GameOverHandler.
+/// The player's score: turrets add points for each hit they take, capital ships when they are
+/// destroyed. GameOverHandler stores it.
 /// </summary>
 [Serializable]
 public class playerscript : MonoBehaviour
