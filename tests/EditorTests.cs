@@ -35,6 +35,14 @@ public class EditorTests : ProjectTest
 		return (T)AssetDatabase.LoadAssetAtPath(path, typeof(T));
 	}
 
+	/// <summary>Clicks the n-th button with that label, the folder panel answering the path.</summary>
+	static void Choose(string button, int n, string path)
+	{
+		EditorStandIn.PanelPath = path;
+		StandIn.Click(button, n);
+		EditorStandIn.Frame();
+	}
+
 	[Fact]
 	public void AboutShowsTheVersionAndCredits()
 	{
@@ -48,25 +56,30 @@ public class EditorTests : ProjectTest
 	{
 		Open("Options");
 		Assert.Contains("Resources folder: \t Assets/Resources", StandIn.Drawn);
+		string outside = "Dialog: Error: Folder you have selected is not located within the project folder. No changes have been made";
 
-		EditorStandIn.PanelPath = "/elsewhere";
-		StandIn.Click("Change");
-		EditorStandIn.Frame();
-		Assert.Equal("Dialog: Error: Folder you have selected is not located within the project folder. No changes have been made", Dialogs().Last());
+		Choose("Change", 0, "/elsewhere");
+		Assert.Equal(outside, Dialogs().Last());
+		Choose("Change", 1, Application.dataPath + "/Levels");
+		Assert.Equal("Dialog: Error: Folder you have selected is not located within the Resources folder. No changes have been made", Dialogs().Last());
+		Choose("Change", 1, Application.dataPath + "/Resources/Levels");
+		Assert.Equal("Assets/Resources/Levels", LODOptionsInternal.SceneFolder);
+		Choose("Change", 1, Application.dataPath + "/Resources/Scenes");
 
-		string meshes = LODOptionsInternal.LODMeshFolder;
-		EditorStandIn.PanelPath = Application.dataPath + "/Meshes";
-		EditorStandIn.Answer(1);
-		StandIn.Click("Change folder");
-		EditorStandIn.Frame();
-		Assert.StartsWith("Dialog: Warning: Folder you have selected is not located within the Resources folder.", Dialogs().Last());
-		Assert.Equal(meshes, LODOptionsInternal.LODMeshFolder);
-
-		EditorStandIn.PanelPath = Application.dataPath + "/Resources/Static LOD/Meshes";
-		StandIn.Click("Change folder");
-		EditorStandIn.Frame();
-		Assert.Equal("Assets/Resources/Static LOD/Meshes", LODOptionsInternal.LODMeshFolder);
-		Assert.Contains("Assets/Resources/Static LOD/Meshes", StandIn.Drawn);
+		System.Func<string>[] folders = { () => LODOptionsInternal.LODMeshFolder, () => LODOptionsInternal.LODPrefabFolder, () => LODOptionsInternal.LODMaterialFolder };
+		for (int n = 0; n < 3; n++)
+		{
+			string before = folders[n]();
+			Choose("Change folder", n, "/elsewhere");
+			Assert.Equal(outside, Dialogs().Last());
+			EditorStandIn.Answer(1);
+			Choose("Change folder", n, Application.dataPath + "/Meshes");
+			Assert.StartsWith("Dialog: Warning: Folder you have selected is not located within the Resources folder.", Dialogs().Last());
+			Assert.Equal(before, folders[n]());
+			Choose("Change folder", n, Application.dataPath + "/Resources/Kept" + n);
+			Assert.Equal("Assets/Resources/Kept" + n, folders[n]());
+			Choose("Change folder", n, Application.dataPath + before.Substring("Assets".Length));
+		}
 
 		EditorStandIn.Answer(1);
 		Assert.False(LODOptionsInternal.ResourceFolderCheck("Assets/Models/rock.asset"));
@@ -91,7 +104,8 @@ public class EditorTests : ProjectTest
 
 		GameObject rock = Make("rock", typeof(MeshFilter), typeof(MeshRenderer));
 		rock.GetComponent<MeshFilter>().sharedMesh = LODTests.Sphere(16, 16);
-		StandIn.Enter("Object", rock);
+		GameObject prefab = EditorUtility.ReplacePrefab(rock, EditorUtility.CreateEmptyPrefab("Assets/Models/rock.prefab"));
+		StandIn.Enter("Object", prefab);
 		StandIn.Enter("Name", "stone");
 		StandIn.Enter("Mesh - Low %", 0.25f);
 		EditorStandIn.Frame();
@@ -103,7 +117,8 @@ public class EditorTests : ProjectTest
 		Assert.InRange(Asset<Mesh>(folder + "stone_Low.asset").triangles.Length / 3, 100, 128);
 		Assert.True(File.Exists(folder + "stone_Low.asset"));
 
-		StandIn.Enter("Object", rock);
+		StandIn.Enter("Object", prefab);
+		StandIn.Enter("Name", "stone");
 		StandIn.Click("Don't generate mesh for highest quality level");
 		EditorStandIn.Frame();
 		EditorStandIn.Answer(1);
@@ -118,27 +133,29 @@ public class EditorTests : ProjectTest
 	{
 		Directory.CreateDirectory("Assets/Resources/Textures");
 		Texture2D pixels = new Texture2D(2, 2);
-		File.WriteAllBytes("Assets/Resources/Textures/rock.png", pixels.EncodeToPNG());
-		AssetDatabase.ImportAsset("Assets/Resources/Textures/rock.png");
-		Texture2D texture = Asset<Texture2D>("Assets/Resources/Textures/rock.png");
+		Texture2D[] textures = new Texture2D[3];
 		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
 		for (int i = 0; i < 3; i++)
 		{
 			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/rock" + i + ".asset");
+			File.WriteAllBytes("Assets/Resources/Textures/rock" + i + ".png", pixels.EncodeToPNG());
+			textures[i] = Asset<Texture2D>("Assets/Resources/Textures/rock" + i + ".png");
+			((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/rock" + i + ".png")).isReadable = i > 0;
 		}
 		GameObject rock = Make("rock", typeof(MeshFilter), typeof(MeshRenderer));
 		rock.GetComponent<MeshFilter>().sharedMesh = meshes[0];
 		rock.renderer.sharedMaterial = new Material(Shader.Find("Bumped Diffuse"));
-		rock.renderer.sharedMaterial.SetTexture("_MainTex", texture);
+		rock.renderer.sharedMaterial.SetTexture("_MainTex", textures[0]);
+		GameObject prefab = EditorUtility.ReplacePrefab(rock, EditorUtility.CreateEmptyPrefab("Assets/Models/rock.prefab"));
 
 		Open("Creator");
-		StandIn.Enter("Object", rock);
+		StandIn.Enter("Object", prefab);
 		EditorStandIn.Frame();
 		Assert.StartsWith("Dialog: Error: Provided diffuse texture is not set as readable.", Dialogs().Last());
-		((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/rock.png")).isReadable = true;
+		((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/rock0.png")).isReadable = true;
 		StandIn.Click("Clear");
 		EditorStandIn.Frame();
-		StandIn.Enter("Object", rock);
+		StandIn.Enter("Object", prefab);
 		StandIn.Enter("Name", "stone");
 		StandIn.Enter("Mesh - Medium", meshes[1]);
 		StandIn.Click("Diffuse");
@@ -147,7 +164,11 @@ public class EditorTests : ProjectTest
 		Assert.Equal("Dialog: Error: All LOD meshes must be set before creating the object.", Dialogs().Last());
 
 		StandIn.Enter("Mesh - Low", meshes[2]);
-		StandIn.Enter("Layer", 4);
+		for (int i = 0; i < 3; i++)
+		{
+			StandIn.Enter("Layer", 4 + i, i);
+			StandIn.Enter("Layer", textures[i], i);
+		}
 		StandIn.Click("Create");
 		EditorStandIn.Frame();
 		Assert.StartsWith("Dialog: Done", Dialogs().Last());
@@ -157,8 +178,8 @@ public class EditorTests : ProjectTest
 		Material high = Asset<Material>(LODOptionsInternal.LODMaterialFolder + "/stone/stone_High.mat");
 		Assert.Same(high, model.GetLODMaterialAsset(0));
 		Assert.Equal(Shader.Find("Diffuse"), high.shader);
-		Assert.Same(texture, high.mainTexture);
-		Assert.Equal(4, model.GetLODLayer(0));
+		Assert.Equal(textures, Enumerable.Range(0, 3).Select(i => model.GetLODMaterialAsset(i).mainTexture));
+		Assert.Equal(new[] { 4, 5, 6 }, Enumerable.Range(0, 3).Select(model.GetLODLayer));
 
 		StandIn.Enter("Object", model.gameObject);
 		EditorStandIn.Frame();
@@ -177,6 +198,7 @@ public class EditorTests : ProjectTest
 		EditorStandIn.Frame();
 		Assert.Equal(LODModelInternal.LODType.FadeObject, Asset<GameObject>(LODOptionsInternal.LODPrefabFolder + "/stone.prefab").GetComponent<LODModelInternal>().Type);
 	}
+
 	[Fact]
 	public void CreatorKeepsThePrefabMadeFromAPrefabInstance()
 	{
@@ -220,10 +242,10 @@ public class EditorTests : ProjectTest
 		return Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
 	}
 
-	/// <summary>The mesh of the one streamed object shown.</summary>
+	/// <summary>The meshes of the streamed objects shown, in name order.</summary>
 	static string Shown()
 	{
-		return Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>().Where(r => r.enabled).Single().GetComponent<MeshFilter>().sharedMesh.name;
+		return string.Join(" ", Object.FindObjectsOfType(typeof(MeshRenderer)).Cast<MeshRenderer>().Where(r => r.enabled).Select(r => r.GetComponent<MeshFilter>().sharedMesh.name).OrderBy(n => n));
 	}
 
 	static LODGroupingInternal[] Groups()
@@ -317,17 +339,50 @@ public class EditorTests : ProjectTest
 	[Fact]
 	public void SaveAsAssetBundlesWritesBundlesThatStreamInPlayMode()
 	{
+		Directory.CreateDirectory("Assets/Resources/Textures");
+		File.WriteAllBytes("Assets/Resources/Textures/barrel.png", new Texture2D(2, 2).EncodeToPNG());
+		((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/barrel.png")).isReadable = true;
+		Texture2D texture = Asset<Texture2D>("Assets/Resources/Textures/barrel.png");
+		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
+		for (int i = 0; i < 3; i++)
+		{
+			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/barrel" + i + ".asset");
+		}
+		GameObject barrel = Make("barrel", typeof(MeshFilter), typeof(MeshRenderer));
+		barrel.transform.position = new Vector3(2f, 0f, 0f);
+		barrel.GetComponent<MeshFilter>().sharedMesh = meshes[0];
+		barrel.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		barrel.renderer.sharedMaterial.mainTexture = texture;
+		Open("Creator");
+		StandIn.Enter("Object", barrel);
+		StandIn.Enter("Name", "Barrel");
+		StandIn.Enter("Mesh - Medium", meshes[1]);
+		StandIn.Enter("Mesh - Low", meshes[2]);
+		StandIn.Click("Create");
+		EditorStandIn.Frame();
+		Material high = Asset<Material>(LODOptionsInternal.LODMaterialFolder + "/Barrel/Barrel_High.mat");
+
 		Grouped();
 		EditorStandIn.PanelPath = Application.dataPath + "/Resources/Bundles/level.xml";
 		StandIn.Click("Save as AssetBundles");
 		EditorStandIn.Frame();
 		Assert.True(File.Exists("Assets/Resources/Bundles/level.txt"));
 		Assert.NotEmpty(Directory.GetFiles("Assets/Resources/Bundles/level", "*.unity3d"));
+		meshes[0].Clear();
 
 		Camera camera;
 		Play(out camera).LoadScene("Bundles/level", camera, false);
+		Frames(60);
+		Assert.Matches("^Barrel_High LOD_Group_High_[0-9]+_Mesh$", Shown());
+		Assert.Equal(4, Object.FindObjectsOfType(typeof(MeshFilter)).Cast<MeshFilter>().Single(f => f.sharedMesh.name == "Barrel_High").sharedMesh.vertexCount);
+		camera.transform.position = new Vector3(2f, 0f, 150f);
 		Frames(30);
-		Assert.StartsWith("LOD_Group_High", Shown());
+		Assert.Matches("^Barrel_Medium LOD_Group_Medium_[0-9]+_Mesh$", Shown());
+		camera.transform.position = new Vector3(2f, 0f, 5000f);
+		Frames(30);
+		Assert.Equal("", Shown());
+		Assert.True(meshes[0] && high && texture);
+		Assert.Same(texture, high.mainTexture);
 	}
 
 	[Fact]

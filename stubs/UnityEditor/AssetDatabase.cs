@@ -1,5 +1,6 @@
 // Stand-in for the Unity editor's asset handling (AssetDatabase, prefabs, BuildPipeline) over the
 // engine stand-in's one store of assets keyed by project path.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -29,10 +30,30 @@ namespace UnityEditor
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
 
+		/// <summary>A prefab's GameObjects and their components, children included; else the one asset.</summary>
 		public static Object[] LoadAllAssetsAtPath(string assetPath)
 		{
 			Object o = LoadAssetAtPath(assetPath, typeof(Object));
-			return o == null ? new Object[0] : new[] { o };
+			List<Object> all = new List<Object>();
+			if (o is GameObject)
+			{
+				AddHierarchy(((GameObject)o).transform, all);
+			}
+			else if (o != null)
+			{
+				all.Add(o);
+			}
+			return all.ToArray();
+		}
+
+		static void AddHierarchy(Transform t, List<Object> all)
+		{
+			all.Add(t.gameObject);
+			all.AddRange(t.gameObject.GetComponents(typeof(Component)));
+			for (int i = 0; i < t.childCount; i++)
+			{
+				AddHierarchy(t.GetChild(i), all);
+			}
 		}
 
 		public static string GetAssetPath(Object asset)
@@ -124,7 +145,7 @@ namespace UnityEditor
 
 	public static class BuildPipeline
 	{
-		/// <summary>Writes the bundle file and keeps its objects for the engine's AssetBundle.</summary>
+		/// <summary>Writes the bundle file and keeps copies of its objects, taken now, for the engine's AssetBundle.</summary>
 		public static bool BuildAssetBundle(Object mainAsset, Object[] assets, string pathName, BuildAssetBundleOptions assetBundleOptions)
 		{
 			Object[] all = new[] { mainAsset }.Concat(assets ?? new Object[0]).Where(o => o != null).ToArray();

@@ -42,6 +42,21 @@ namespace UnityEngine
 			return Path.GetFullPath(Path.Combine(Directory.GetCurrentDirectory(), projectPath));
 		}
 
+		/// <summary>A copy made once per map of copies; a material's textures are copied with it and linked to those copies.</summary>
+		internal static Object CopyLinked(Object o, Dictionary<Object, Object> copies)
+		{
+			Object copy;
+			if (!copies.TryGetValue(o, out copy))
+			{
+				copies[o] = copy = Copy(o);
+				if (copy is Material)
+				{
+					((Material)copy).LinkTextures(t => (Texture)CopyLinked(t, copies));
+				}
+			}
+			return copy;
+		}
+
 		/// <summary>An object for a file the code wrote: .txt as TextAsset, .png as Texture2D.</summary>
 		internal static Object FromFile(string file)
 		{
@@ -399,6 +414,17 @@ namespace UnityEngine
 		{
 			return new Material(this);
 		}
+
+		internal void LinkTextures(Func<Texture, Texture> link)
+		{
+			foreach (KeyValuePair<string, object> pair in m_Values.ToArray())
+			{
+				if (pair.Value is Texture && (Texture)pair.Value)
+				{
+					m_Values[pair.Key] = link((Texture)pair.Value);
+				}
+			}
+		}
 	}
 
 	public class Renderer : Component
@@ -500,10 +526,11 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	/// <summary>A bundle file's objects, as the editor's BuildPipeline stored them.</summary>
+	/// <summary>A bundle file's objects, as the editor's BuildPipeline stored them; each bundle loaded hands out its own copies.</summary>
 	public sealed class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> m_Objects;
+		readonly Dictionary<Object, Object> m_Loaded = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 
 		internal AssetBundle(Dictionary<string, Object> objects)
 		{
@@ -512,16 +539,12 @@ namespace UnityEngine
 
 		public Object Load(string name, Type type)
 		{
-			if (m_Destroyed)
+			Object o;
+			if (m_Destroyed || !m_Objects.TryGetValue(name, out o) || !type.IsInstanceOfType(o))
 			{
 				return null;
 			}
-			Object o;
-			if (!m_Objects.TryGetValue(name, out o))
-			{
-				o = m_Objects.Values.FirstOrDefault(v => v.name == name);
-			}
-			return o != null && type.IsInstanceOfType(o) ? Assets.Copy(o) : null;
+			return Assets.CopyLinked(o, m_Loaded);
 		}
 
 		public AssetBundleRequest LoadAsync(string name, Type type)
@@ -578,12 +601,15 @@ namespace UnityEngine
 			source.m_Destroyed = true;
 		}
 
+		/// <summary>Copies of the objects taken now, each under its asset file name, else its name.</summary>
 		public static void PutBundle(string file, Object[] objects)
 		{
+			Dictionary<Object, Object> copies = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			Dictionary<string, Object> named = new Dictionary<string, Object>();
 			foreach (Object o in objects)
 			{
-				named[o.name] = o;
+				string path = PathOf(o);
+				named[path == null ? o.name : Path.GetFileNameWithoutExtension(path)] = Assets.CopyLinked(o, copies);
 			}
 			Assets.s_Bundles[file] = named;
 		}

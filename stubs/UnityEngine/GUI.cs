@@ -1,6 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle): nothing is rendered;
 // the text of each control drawn goes to StandIn.Drawn, and StandIn.Click/Enter answer the controls.
-using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -27,6 +27,7 @@ namespace UnityEngine
 	{
 		static readonly GUISkin s_DefaultSkin = new GUISkin();
 		static GUISkin s_Skin;
+		static readonly Dictionary<string, int> s_Texts = new Dictionary<string, int>(), s_Controls = new Dictionary<string, int>();
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
 		public static bool enabled = true;
@@ -42,23 +43,43 @@ namespace UnityEngine
 		{
 			s_Skin = null;
 			changed = false;
+			s_Texts.Clear();
+			s_Controls.Clear();
 		}
 
 		internal static void Draw(string text)
 		{
-			StandIn.Drawn.Add(text ?? "");
+			text = text ?? "";
+			StandIn.Drawn.Add(text);
+			s_Texts[text] = Count(s_Texts, text) + 1;
+		}
+
+		static int Count(Dictionary<string, int> drawn, string text)
+		{
+			int n;
+			return text != null && drawn.TryGetValue(text, out n) ? n : 0;
+		}
+
+		/// <summary>Draws a control's label and gives its occurrence among the controls drawn with it in the pass.</summary>
+		static int Control(string label)
+		{
+			Draw(label);
+			int n = Count(s_Controls, label);
+			if (label != null)
+			{
+				s_Controls[label] = n + 1;
+			}
+			return n;
 		}
 
 		internal static bool Pressed(string label)
 		{
-			Draw(label);
-			return StandIn.TakeClick(label);
+			return StandIn.TakeClick(label, Control(label));
 		}
 
 		internal static bool Toggled(bool value, string label)
 		{
-			Draw(label);
-			if (StandIn.TakeClick(label))
+			if (StandIn.TakeClick(label, Control(label)))
 			{
 				changed = true;
 				return !value;
@@ -68,19 +89,19 @@ namespace UnityEngine
 
 		internal static T Field<T>(string label, T value)
 		{
-			Draw(label);
-			return Answer(label, value);
+			return Answer(label, Control(label), value);
 		}
 
-		/// <summary>A field without a label answers to the text drawn just before it.</summary>
+		/// <summary>A field without a label answers to the text drawn just before it, as its occurrence among the texts drawn so.</summary>
 		internal static T Beside<T>(T value)
 		{
-			return Answer(StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1], value);
+			string label = StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1];
+			return Answer(label, Count(s_Texts, label) - 1, value);
 		}
 
-		static T Answer<T>(string label, T value)
+		static T Answer<T>(string label, int occurrence, T value)
 		{
-			T result = StandIn.TakeEntry(label, value);
+			T result = StandIn.TakeEntry(label, occurrence, value);
 			changed |= !Equals(result, value);
 			return result;
 		}

@@ -15,8 +15,8 @@ namespace UnityEngine
 		public static readonly List<string> Log = new List<string>();
 		public static Vector3 MousePosition;
 		public static bool Playing;
-		internal static readonly Dictionary<string, int> s_Clicks = new Dictionary<string, int>();
-		internal static readonly Dictionary<string, object> s_Entries = new Dictionary<string, object>();
+		internal static readonly Dictionary<(string, int), int> s_Clicks = new Dictionary<(string, int), int>();
+		internal static readonly Dictionary<(string, int), List<object>> s_Entries = new Dictionary<(string, int), List<object>>();
 		internal static event Action s_OnReset;
 
 		/// <summary>One frame of the player loop.</summary>
@@ -64,46 +64,55 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The next Button or Toggle drawn with that label reports a click.</summary>
-		public static void Click(string label)
+		/// <summary>The next Button or Toggle drawn with that label reports a click; occurrence n is the
+		/// n-th drawn with it in a GUI pass.</summary>
+		public static void Click(string label, int occurrence = 0)
 		{
 			int n;
-			s_Clicks.TryGetValue(label, out n);
-			s_Clicks[label] = n + 1;
+			s_Clicks.TryGetValue((label, occurrence), out n);
+			s_Clicks[(label, occurrence)] = n + 1;
 		}
 
-		/// <summary>The next field drawn with that label returns the value.</summary>
-		public static void Enter(string label, object value)
+		/// <summary>The next field of the value's kind drawn with that label returns the value; occurrence
+		/// n is the n-th drawn with it in a GUI pass.</summary>
+		public static void Enter(string label, object value, int occurrence = 0)
 		{
-			s_Entries[label] = value;
+			List<object> values;
+			if (!s_Entries.TryGetValue((label, occurrence), out values))
+			{
+				s_Entries[(label, occurrence)] = values = new List<object>();
+			}
+			values.Add(value);
 		}
 
-		internal static bool TakeClick(string label)
+		internal static bool TakeClick(string label, int occurrence)
 		{
 			int n;
-			if (label == null || !s_Clicks.TryGetValue(label, out n))
+			if (label == null || !s_Clicks.TryGetValue((label, occurrence), out n))
 			{
 				return false;
 			}
 			if (n <= 1)
 			{
-				s_Clicks.Remove(label);
+				s_Clicks.Remove((label, occurrence));
 			}
 			else
 			{
-				s_Clicks[label] = n - 1;
+				s_Clicks[(label, occurrence)] = n - 1;
 			}
 			return true;
 		}
 
-		internal static T TakeEntry<T>(string label, T current)
+		internal static T TakeEntry<T>(string label, int occurrence, T current)
 		{
-			object value;
-			if (label == null || !s_Entries.TryGetValue(label, out value))
+			List<object> values = null;
+			int at = label == null || !s_Entries.TryGetValue((label, occurrence), out values) ? -1 : values.FindIndex(v => v is T || v is IConvertible && typeof(IConvertible).IsAssignableFrom(typeof(T)));
+			if (at < 0)
 			{
 				return current;
 			}
-			s_Entries.Remove(label);
+			object value = values[at];
+			values.RemoveAt(at);
 			return value is T ? (T)value : (T)Convert.ChangeType(value, typeof(T));
 		}
 	}

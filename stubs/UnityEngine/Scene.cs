@@ -166,7 +166,7 @@ namespace UnityEngine
 			}
 			if (y is WaitForSeconds)
 			{
-				return Time.time >= co.resumeTime;
+				return Time.time + 1e-5f >= co.resumeTime;
 			}
 			if (y is Coroutine)
 			{
