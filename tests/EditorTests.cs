@@ -128,23 +128,36 @@ public class EditorTests : ProjectTest
 		Assert.Null(Asset<Mesh>(folder + "stone_High.asset"));
 	}
 
+	/// <summary>A scene object showing the first of three level meshes, each saved as an asset under Resources.</summary>
+	static GameObject Source(string name, string shader, out Mesh[] meshes)
+	{
+		meshes = new[] { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
+		for (int i = 0; i < 3; i++)
+		{
+			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/" + name + i + ".asset");
+		}
+		GameObject go = Make(name, typeof(MeshFilter), typeof(MeshRenderer));
+		go.GetComponent<MeshFilter>().sharedMesh = meshes[0];
+		go.renderer.sharedMaterial = new Material(Shader.Find(shader));
+		return go;
+	}
+
+	/// <summary>An image file under Resources, imported readable or not.</summary>
+	static Texture2D Png(string name, bool readable)
+	{
+		string path = "Assets/Resources/Textures/" + name + ".png";
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllBytes(path, new Texture2D(2, 2).EncodeToPNG());
+		((TextureImporter)AssetImporter.GetAtPath(path)).isReadable = readable;
+		return Asset<Texture2D>(path);
+	}
+
 	[Fact]
 	public void CreatorBuildsALODPrefabWithItsMaterials()
 	{
-		Directory.CreateDirectory("Assets/Resources/Textures");
-		Texture2D pixels = new Texture2D(2, 2);
-		Texture2D[] textures = new Texture2D[3];
-		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
-		for (int i = 0; i < 3; i++)
-		{
-			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/rock" + i + ".asset");
-			File.WriteAllBytes("Assets/Resources/Textures/rock" + i + ".png", pixels.EncodeToPNG());
-			textures[i] = Asset<Texture2D>("Assets/Resources/Textures/rock" + i + ".png");
-			((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/rock" + i + ".png")).isReadable = i > 0;
-		}
-		GameObject rock = Make("rock", typeof(MeshFilter), typeof(MeshRenderer));
-		rock.GetComponent<MeshFilter>().sharedMesh = meshes[0];
-		rock.renderer.sharedMaterial = new Material(Shader.Find("Bumped Diffuse"));
+		Texture2D[] textures = Enumerable.Range(0, 3).Select(i => Png("rock" + i, i > 0)).ToArray();
+		Mesh[] meshes;
+		GameObject rock = Source("rock", "Bumped Diffuse", out meshes);
 		rock.renderer.sharedMaterial.SetTexture("_MainTex", textures[0]);
 		GameObject prefab = EditorUtility.ReplacePrefab(rock, EditorUtility.CreateEmptyPrefab("Assets/Models/rock.prefab"));
 
@@ -202,14 +215,8 @@ public class EditorTests : ProjectTest
 	[Fact]
 	public void CreatorKeepsThePrefabMadeFromAPrefabInstance()
 	{
-		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
-		for (int i = 0; i < 3; i++)
-		{
-			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/crate" + i + ".asset");
-		}
-		GameObject crate = Make("crate", typeof(MeshFilter), typeof(MeshRenderer));
-		crate.GetComponent<MeshFilter>().sharedMesh = meshes[0];
-		crate.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		Mesh[] meshes;
+		GameObject crate = Source("crate", "Diffuse", out meshes);
 		Object prefab = EditorUtility.CreateEmptyPrefab("Assets/Models/crate.prefab");
 		EditorUtility.ReplacePrefab(crate, prefab);
 		Object.DestroyImmediate(crate);
@@ -339,19 +346,10 @@ public class EditorTests : ProjectTest
 	[Fact]
 	public void SaveAsAssetBundlesWritesBundlesThatStreamInPlayMode()
 	{
-		Directory.CreateDirectory("Assets/Resources/Textures");
-		File.WriteAllBytes("Assets/Resources/Textures/barrel.png", new Texture2D(2, 2).EncodeToPNG());
-		((TextureImporter)AssetImporter.GetAtPath("Assets/Resources/Textures/barrel.png")).isReadable = true;
-		Texture2D texture = Asset<Texture2D>("Assets/Resources/Textures/barrel.png");
-		Mesh[] meshes = { LODTests.Quad("high"), LODTests.Quad("medium"), LODTests.Quad("low") };
-		for (int i = 0; i < 3; i++)
-		{
-			AssetDatabase.CreateAsset(meshes[i], "Assets/Resources/Meshes/barrel" + i + ".asset");
-		}
-		GameObject barrel = Make("barrel", typeof(MeshFilter), typeof(MeshRenderer));
+		Texture2D texture = Png("barrel", true);
+		Mesh[] meshes;
+		GameObject barrel = Source("barrel", "Diffuse", out meshes);
 		barrel.transform.position = new Vector3(2f, 0f, 0f);
-		barrel.GetComponent<MeshFilter>().sharedMesh = meshes[0];
-		barrel.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
 		barrel.renderer.sharedMaterial.mainTexture = texture;
 		Open("Creator");
 		StandIn.Enter("Object", barrel);
