@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle): nothing is rendered;
 // the text of each control drawn goes to StandIn.Drawn, and StandIn.Click/Enter answer the controls.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -27,7 +28,8 @@ namespace UnityEngine
 	{
 		static readonly GUISkin s_DefaultSkin = new GUISkin();
 		static GUISkin s_Skin;
-		static readonly Dictionary<string, int> s_Texts = new Dictionary<string, int>(), s_Controls = new Dictionary<string, int>();
+		static readonly Dictionary<string, int> s_Controls = new Dictionary<string, int>();
+		static int s_PassStart;
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
 		public static bool enabled = true;
@@ -43,32 +45,26 @@ namespace UnityEngine
 		{
 			s_Skin = null;
 			changed = false;
-			s_Texts.Clear();
 			s_Controls.Clear();
+			s_PassStart = StandIn.Drawn.Count;
 		}
 
 		internal static void Draw(string text)
 		{
-			text = text ?? "";
-			StandIn.Drawn.Add(text);
-			s_Texts[text] = Count(s_Texts, text) + 1;
-		}
-
-		static int Count(Dictionary<string, int> drawn, string text)
-		{
-			int n;
-			return text != null && drawn.TryGetValue(text, out n) ? n : 0;
+			StandIn.Drawn.Add(text ?? "");
 		}
 
 		/// <summary>Draws a control's label and gives its occurrence among the controls drawn with it in the pass.</summary>
 		static int Control(string label)
 		{
 			Draw(label);
-			int n = Count(s_Controls, label);
-			if (label != null)
+			int n;
+			if (label == null)
 			{
-				s_Controls[label] = n + 1;
+				return 0;
 			}
+			s_Controls.TryGetValue(label, out n);
+			s_Controls[label] = n + 1;
 			return n;
 		}
 
@@ -96,7 +92,7 @@ namespace UnityEngine
 		internal static T Beside<T>(T value)
 		{
 			string label = StandIn.Drawn.Count == 0 ? "" : StandIn.Drawn[StandIn.Drawn.Count - 1];
-			return Answer(label, Count(s_Texts, label) - 1, value);
+			return Answer(label, StandIn.Drawn.Skip(s_PassStart).Count(t => t == label) - 1, value);
 		}
 
 		static T Answer<T>(string label, int occurrence, T value)
