@@ -62,8 +62,10 @@ public class EditorTests : ProjectTest
 		Assert.Equal(outside, Dialogs().Last());
 		Choose("Change", 1, Application.dataPath + "/Levels");
 		Assert.Equal("Dialog: Error: Folder you have selected is not located within the Resources folder. No changes have been made", Dialogs().Last());
-		Choose("Change", 1, Application.dataPath + "/Resources/Levels");
-		Assert.Equal("Assets/Resources/Levels", LODOptionsInternal.SceneFolder);
+		Choose("Change", 1, Application.dataPath + "/Resources/terrain");
+		Assert.Equal("Assets/Resources/terrain", LODOptionsInternal.SceneFolder);
+		EditorStandIn.Frame();
+		Assert.Contains("Scene folder: \t Assets/Resources/terrain", StandIn.Drawn);
 		Choose("Change", 1, Application.dataPath + "/Resources/Scenes");
 
 		System.Func<string>[] folders = { () => LODOptionsInternal.LODMeshFolder, () => LODOptionsInternal.LODPrefabFolder, () => LODOptionsInternal.LODMaterialFolder };
@@ -76,8 +78,10 @@ public class EditorTests : ProjectTest
 			Choose("Change folder", n, Application.dataPath + "/Meshes");
 			Assert.StartsWith("Dialog: Warning: Folder you have selected is not located within the Resources folder.", Dialogs().Last());
 			Assert.Equal(before, folders[n]());
-			Choose("Change folder", n, Application.dataPath + "/Resources/Kept" + n);
-			Assert.Equal("Assets/Resources/Kept" + n, folders[n]());
+			Choose("Change folder", n, Application.dataPath + "/Resources/rocks/Kept" + n);
+			Assert.Equal("Assets/Resources/rocks/Kept" + n, folders[n]());
+			EditorStandIn.Frame();
+			Assert.Contains("Assets/Resources/rocks/Kept" + n, StandIn.Drawn);
 			Choose("Change folder", n, Application.dataPath + before.Substring("Assets".Length));
 		}
 

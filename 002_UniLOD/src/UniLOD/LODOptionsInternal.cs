@@ -173,10 +173,7 @@ namespace UniLOD
                     {                        
                         string folder = selectedPath;
                         folder = folder.Remove(0, Application.dataPath.Length);
-                        // TrimStart takes a set of characters, not a prefix, so it strips every
-                        // leading character found anywhere in ResourcesFolder. It can remove more
-                        // than the prefix when the sub-folder name begins with those letters.
-                        sceneFolder = ("Assets" + folder).TrimStart(ResourcesFolder.ToCharArray());
+                        sceneFolder = RelativeToResourcesFolder("Assets" + folder);
 
                         EditorPrefs.SetString("LANVOTRA_LODEditor_SceneFolder", sceneFolder);
                     }
@@ -227,9 +224,7 @@ namespace UniLOD
                         {
                             lODMeshFolder = selectedPath;
                             lODMeshFolder = lODMeshFolder.Remove(0, Application.dataPath.Length);
-                            // Same character-set trim as the scene folder, so the stored value is
-                            // meant to be relative to ResourcesFolder.
-                            lODMeshFolder = ("Assets" + lODMeshFolder).TrimStart(ResourcesFolder.ToCharArray());
+                            lODMeshFolder = RelativeToResourcesFolder("Assets" + lODMeshFolder);
 
                             EditorPrefs.SetString("LANVOTRA_LODSimplify_LODMeshFolder", lODMeshFolder);
                         }
@@ -279,7 +274,7 @@ namespace UniLOD
                         {
                             lODPrefabFolder = selectedPath;
                             lODPrefabFolder = lODPrefabFolder.Remove(0, Application.dataPath.Length);
-                            lODPrefabFolder = ("Assets" + lODPrefabFolder).TrimStart(ResourcesFolder.ToCharArray());
+                            lODPrefabFolder = RelativeToResourcesFolder("Assets" + lODPrefabFolder);
 
                             EditorPrefs.SetString("LANVOTRA_LODCreator_LODPrefabFolder", lODPrefabFolder);
                         }
@@ -329,7 +324,7 @@ namespace UniLOD
                         {
                             lODMaterialFolder = selectedPath;
                             lODMaterialFolder = lODMaterialFolder.Remove(0, Application.dataPath.Length);
-                            lODMaterialFolder = ("Assets" + lODMaterialFolder).TrimStart(ResourcesFolder.ToCharArray());
+                            lODMaterialFolder = RelativeToResourcesFolder("Assets" + lODMaterialFolder);
 
                             EditorPrefs.SetString("LANVOTRA_LODCreator_LODMaterialFolder", lODMaterialFolder);
                         }
@@ -371,6 +366,19 @@ namespace UniLOD
         public static bool IsInResurceFolder (string Folder)
         {            
             return Folder.StartsWith(ResourcesFolder);
+        }
+
+        /// <summary>
+        /// A folder inside ResourcesFolder gives its path below it; any other folder keeps the
+        /// leading characters of ResourcesFolder trimmed.
+        /// </summary>
+        private static string RelativeToResourcesFolder(string Folder)
+        {
+            if (Folder.StartsWith(ResourcesFolder + "/"))
+            {
+                return Folder.Substring(ResourcesFolder.Length + 1);
+            }
+            return Folder.TrimStart(ResourcesFolder.ToCharArray());
         }
 
         public static bool IsInResurceFolderAbsolute(string Folder)
