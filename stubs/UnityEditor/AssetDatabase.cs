@@ -13,19 +13,19 @@ namespace UnityEditor
 		public static void CreateAsset(Object asset, string path)
 		{
 			asset.name = Path.GetFileNameWithoutExtension(path);
-			AssetStore.Put(path, asset);
-			string file = AssetStore.FullPath(path);
+			Assets.Put(path, asset);
+			string file = Assets.FullPath(path);
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file, asset.GetType().Name + " " + asset.name + "\n");
 		}
 
 		public static Object LoadAssetAtPath(string assetPath, System.Type type)
 		{
-			Object o = AssetStore.Get(assetPath);
-			if (o == null && File.Exists(AssetStore.FullPath(assetPath)))
+			Object o = Assets.Get(assetPath);
+			if (o == null && File.Exists(Assets.FullPath(assetPath)))
 			{
 				ImportAsset(assetPath);
-				o = AssetStore.Get(assetPath);
+				o = Assets.Get(assetPath);
 			}
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
@@ -58,13 +58,13 @@ namespace UnityEditor
 
 		public static string GetAssetPath(Object asset)
 		{
-			return AssetStore.PathOf(asset) ?? "";
+			return Assets.PathOf(asset) ?? "";
 		}
 
 		public static bool DeleteAsset(string path)
 		{
-			bool found = AssetStore.Remove(path);
-			string file = AssetStore.FullPath(path);
+			bool found = Assets.Remove(path);
+			string file = Assets.FullPath(path);
 			if (Directory.Exists(file))
 			{
 				Directory.Delete(file, true);
@@ -81,10 +81,10 @@ namespace UnityEditor
 		/// <summary>Imports a .png or .txt file the code wrote.</summary>
 		public static void ImportAsset(string path)
 		{
-			Object o = AssetStore.Load(AssetStore.FullPath(path));
+			Object o = Assets.Load(Assets.FullPath(path));
 			if (o != null)
 			{
-				AssetStore.Put(path, o);
+				Assets.Put(path, o);
 			}
 		}
 
@@ -101,8 +101,8 @@ namespace UnityEditor
 		public static Object CreateEmptyPrefab(string path)
 		{
 			GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(path));
-			AssetStore.MakeAsset(prefab);
-			AssetStore.Put(path, prefab);
+			Assets.MakeAsset(prefab);
+			Assets.Put(path, prefab);
 			return prefab;
 		}
 
@@ -110,8 +110,8 @@ namespace UnityEditor
 		public static GameObject ReplacePrefab(GameObject go, Object targetPrefab, ReplacePrefabOptions options)
 		{
 			GameObject prefab = (GameObject)targetPrefab;
-			AssetStore.Replace(prefab, AssetStore.Copy(go));
-			prefab.name = Path.GetFileNameWithoutExtension(AssetStore.PathOf(prefab));
+			Assets.Replace(prefab, (GameObject)Assets.Copy(go));
+			prefab.name = Path.GetFileNameWithoutExtension(Assets.PathOf(prefab));
 			return prefab;
 		}
 
@@ -121,19 +121,19 @@ namespace UnityEditor
 		{
 			GameObject copy = (GameObject)Object.Instantiate(target);
 			copy.name = target.name;
-			AssetStore.s_Parents[copy] = target;
+			Assets.s_Parents[copy] = target;
 			return copy;
 		}
 
 		public static Object GetPrefabParent(Object source)
 		{
 			Object parent;
-			return AssetStore.s_Parents.TryGetValue(source, out parent) ? parent : null;
+			return Assets.s_Parents.TryGetValue(source, out parent) ? parent : null;
 		}
 
 		public static PrefabType GetPrefabType(Object target)
 		{
-			if (AssetStore.PathOf(target) != null)
+			if (Assets.PathOf(target) != null)
 			{
 				return PrefabType.Prefab;
 			}
@@ -152,7 +152,7 @@ namespace UnityEditor
 			string file = Path.GetFullPath(pathName);
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file, "AssetBundle " + string.Join(" ", all.Select(o => o.name)) + "\n");
-			AssetStore.PutBundle(file, all);
+			Assets.PutBundle(file, all);
 			return true;
 		}
 

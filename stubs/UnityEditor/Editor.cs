@@ -255,7 +255,7 @@ namespace UnityEditor
 		/// <summary>The importer of the asset at the path: a TextureImporter for an image file, null where nothing is.</summary>
 		public static AssetImporter GetAtPath(string path)
 		{
-			if (AssetStore.Get(path) == null && !File.Exists(AssetStore.FullPath(path)))
+			if (Assets.Get(path) == null && !File.Exists(Assets.FullPath(path)))
 			{
 				return null;
 			}

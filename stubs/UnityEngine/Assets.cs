@@ -9,11 +9,50 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	/// <summary>The asset store: project path to object, and each bundle file's objects by name.</summary>
+	/// <summary>The asset store: project path to object, each bundle file's objects by name and each prefab instance's prefab; the editor stand-in shares it.</summary>
 	internal static class Assets
 	{
 		internal static readonly Dictionary<string, Object> s_Store = new Dictionary<string, Object>();
 		internal static readonly Dictionary<string, Dictionary<string, Object>> s_Bundles = new Dictionary<string, Dictionary<string, Object>>();
+		internal static readonly Dictionary<Object, Object> s_Parents = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+
+		internal static void Put(string path, Object o) { s_Store[path] = o; }
+		internal static Object Get(string path) { Object o; return s_Store.TryGetValue(path, out o) && o ? o : null; }
+		internal static bool Remove(string path) { return s_Store.Remove(path) | s_Store.Keys.Where(k => k.StartsWith(path + "/")).ToList().Count(k => s_Store.Remove(k)) > 0; }
+		internal static string PathOf(Object o) { return s_Store.Where(p => ReferenceEquals(p.Value, o)).Select(p => p.Key).FirstOrDefault(); }
+		internal static Object Load(string file) { return File.Exists(file) ? FromFile(file) : null; }
+		internal static void MakeAsset(GameObject go) { Scene.Detach(go); }
+
+		/// <summary>The prefab asset keeps its identity and takes the source's components and children.</summary>
+		internal static void Replace(GameObject target, GameObject source)
+		{
+			foreach (Transform child in target.transform.m_Children.ToArray())
+			{
+				Scene.DestroyNow(child.gameObject);
+			}
+			target.m_Components.ForEach(c => c.m_Destroyed = true);
+			target.m_Components.Clear();
+			target.m_Components.AddRange(source.m_Components);
+			target.m_Components.ForEach(c => c.gameObject = target);
+			target.transform = source.transform;
+			target.layer = source.layer;
+			target.tag = source.tag;
+			source.m_Components.Clear();
+			source.m_Destroyed = true;
+		}
+
+		/// <summary>Copies of the objects taken now, each under its asset file name, else its name.</summary>
+		internal static void PutBundle(string file, Object[] objects)
+		{
+			Dictionary<Object, Object> copies = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			Dictionary<string, Object> named = new Dictionary<string, Object>();
+			foreach (Object o in objects)
+			{
+				string path = PathOf(o);
+				named[path == null ? o.name : Path.GetFileNameWithoutExtension(path)] = CopyLinked(o, copies);
+			}
+			s_Bundles[file] = named;
+		}
 
 		internal static void Clear()
 		{
@@ -562,56 +601,5 @@ namespace UnityEngine
 	{
 		public Object asset { get; internal set; }
 		public bool isDone { get { return true; } }
-	}
-}
-
-namespace UnityEngine
-{
-	/// <summary>The editor stand-in's access to the asset store (not Unity API).</summary>
-	internal static class AssetStore
-	{
-		public static readonly Dictionary<Object, Object> s_Parents = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-
-		public static void Put(string path, Object o) { Assets.s_Store[path] = o; }
-		public static Object Get(string path) { Object o; return Assets.s_Store.TryGetValue(path, out o) && o ? o : null; }
-		public static bool Remove(string path) { return Assets.s_Store.Remove(path) | Assets.s_Store.Keys.Where(k => k.StartsWith(path + "/")).ToList().Count(k => Assets.s_Store.Remove(k)) > 0; }
-		public static string PathOf(Object o) { return Assets.s_Store.Where(p => ReferenceEquals(p.Value, o)).Select(p => p.Key).FirstOrDefault(); }
-		public static string FullPath(string projectPath) { return Assets.FullPath(projectPath); }
-		public static Object Load(string file) { return File.Exists(file) ? Assets.FromFile(file) : null; }
-		public static void MakeAsset(GameObject go) { Scene.Detach(go); }
-
-		/// <summary>A copy of the object kept as an asset: a GameObject copy stays out of the scene.</summary>
-		public static T Copy<T>(T o) where T : Object { return (T)Assets.Copy(o); }
-
-		/// <summary>The prefab asset keeps its identity and takes the source's components and children.</summary>
-		public static void Replace(GameObject target, GameObject source)
-		{
-			foreach (Transform child in target.transform.m_Children.ToArray())
-			{
-				Scene.DestroyNow(child.gameObject);
-			}
-			target.m_Components.ForEach(c => c.m_Destroyed = true);
-			target.m_Components.Clear();
-			target.m_Components.AddRange(source.m_Components);
-			target.m_Components.ForEach(c => c.gameObject = target);
-			target.transform = source.transform;
-			target.layer = source.layer;
-			target.tag = source.tag;
-			source.m_Components.Clear();
-			source.m_Destroyed = true;
-		}
-
-		/// <summary>Copies of the objects taken now, each under its asset file name, else its name.</summary>
-		public static void PutBundle(string file, Object[] objects)
-		{
-			Dictionary<Object, Object> copies = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-			Dictionary<string, Object> named = new Dictionary<string, Object>();
-			foreach (Object o in objects)
-			{
-				string path = PathOf(o);
-				named[path == null ? o.name : Path.GetFileNameWithoutExtension(path)] = Assets.CopyLinked(o, copies);
-			}
-			Assets.s_Bundles[file] = named;
-		}
 	}
 }
