@@ -16,33 +16,38 @@ public class GameTests : HostTest
 	public void TurretTakesHitsShowsDamageAndDiesOnce(string className)
 	{
 		Type type = typeof(playerscript).Assembly.GetType(className);
-		SetStatic(type, "liveturret", 100);
-		GameObject turret = Make("turret", typeof(AudioSource));
-		MonoBehaviour script = (MonoBehaviour)turret.AddComponent(type);
-		foreach (string emitter in new[] { "chispas", "humonegro", "humonegroacompa", "humito" })
+		MonoBehaviour[] scripts = new MonoBehaviour[2];
+		for (int i = 0; i < scripts.Length; i++)
 		{
-			GameObject e = Make(emitter, typeof(ParticleEmitter));
-			e.particleEmitter.emit = false;
-			Set(script, emitter, e);
+			scripts[i] = (MonoBehaviour)Make("turret", typeof(AudioSource)).AddComponent(type);
+			foreach (string emitter in new[] { "chispas", "humonegro", "humonegroacompa", "humito" })
+			{
+				GameObject e = Make(emitter, typeof(ParticleEmitter));
+				e.particleEmitter.emit = false;
+				Set(scripts[i], emitter, e);
+			}
+			Set(scripts[i], "Electricidad", Inactive("Electricidad"));
+			Set(scripts[i], "Explosion", Inactive("Explosion"));
+			Set(scripts[i], "canete", Make("canete"));
+			Set(scripts[i], "Health", Make("Health"));
+			Set(scripts[i], "Exploturret", Clip(0.5f));
 		}
-		GameObject electricity = Inactive("Electricidad"), explosion = Inactive("Explosion"), canete = Make("canete");
-		Set(script, "Electricidad", electricity);
-		Set(script, "Explosion", explosion);
-		Set(script, "canete", canete);
-		Set(script, "Health", Make("Health"));
-		Set(script, "Exploturret", Clip(3f));
+		MonoBehaviour script = scripts[0];
+		GameObject turret = script.gameObject;
+		GameObject Part(MonoBehaviour s, string name) => (GameObject)type.GetField(name).GetValue(s);
+		GameObject electricity = Part(script, "Electricidad"), explosion = Part(script, "Explosion"), canete = Part(script, "canete");
 
 		Hit(turret, "bala1");
 		Hit(turret, "Misilplasma");
 		Frames(1);
 		Assert.Equal(220, playerscript.Score);
 		Assert.True(electricity.activeSelf);
-		Assert.False(((GameObject)type.GetField("chispas").GetValue(script)).particleEmitter.emit);
+		Assert.False(Part(script, "chispas").particleEmitter.emit);
 
 		Hit(turret, "bala1");
 		Frames(1);
-		Assert.True(((GameObject)type.GetField("chispas").GetValue(script)).particleEmitter.emit);
-		Assert.True(((GameObject)type.GetField("humito").GetValue(script)).particleEmitter.emit);
+		Assert.True(Part(script, "chispas").particleEmitter.emit);
+		Assert.True(Part(script, "humito").particleEmitter.emit);
 		Assert.False(explosion.activeSelf);
 
 		Hit(turret, "BalaNuclear");
@@ -57,6 +62,8 @@ public class GameTests : HostTest
 		Frames(96);
 		Assert.False(canete);
 		Assert.Equal(1, Textobalas.Torretas);
+		Assert.False(Part(scripts[1], "Electricidad").activeSelf || Part(scripts[1], "Explosion").activeSelf);
+		Assert.True(Part(scripts[1], "canete"));
 	}
 
 	[Theory]
@@ -65,19 +72,24 @@ public class GameTests : HostTest
 	[InlineData(typeof(navegrandelive2))]
 	public void CapitalShipLosesShieldSmokesExplodesAndScores(Type type)
 	{
-		SetStatic(type, "liveturret", 200);
-		GameObject ship = Make("ship");
-		Component script = ship.AddComponent(type);
-		Dictionary<string, GameObject> parts = new Dictionary<string, GameObject>();
-		foreach (System.Reflection.FieldInfo f in type.GetFields().Where(f => f.FieldType == typeof(GameObject)))
+		Dictionary<string, GameObject> parts = null, other = null;
+		GameObject ship = null;
+		for (int i = 0; i < 2; i++)
 		{
-			GameObject part = f.Name == "escudo" || f.Name == "collision" ? Make(f.Name) : Inactive(f.Name);
-			if (f.Name == "nave")
+			other = parts;
+			ship = Make("ship");
+			Component script = ship.AddComponent(type);
+			parts = new Dictionary<string, GameObject>();
+			foreach (System.Reflection.FieldInfo f in type.GetFields().Where(f => f.FieldType == typeof(GameObject)))
 			{
-				part = Make("nave", typeof(MeshRenderer));
+				GameObject part = f.Name == "escudo" || f.Name == "collision" ? Make(f.Name) : Inactive(f.Name);
+				if (f.Name == "nave")
+				{
+					part = Make("nave", typeof(MeshRenderer));
+				}
+				parts[f.Name] = part;
+				f.SetValue(script, part);
 			}
-			parts[f.Name] = part;
-			f.SetValue(script, part);
 		}
 
 		Hit(ship, "BalaNuclear");
@@ -106,6 +118,7 @@ public class GameTests : HostTest
 		Assert.Equal(1, Textobalas.crucero);
 		Assert.True(PuntajeScreen.KillOk);
 		Assert.False(parts["nave"]);
+		Assert.True(other["escudo"] && other["nave"]);
 	}
 
 	[Theory]

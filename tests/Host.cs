@@ -46,11 +46,6 @@ public abstract class HostTest
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	protected static void SetStatic(Type type, string field, object value)
-	{
-		type.GetField(field, BindingFlags.Static | BindingFlags.Public).SetValue(null, value);
-	}
-
 	protected static AudioClip Clip(float seconds)
 	{
 		return AudioClip.Create("clip", (int)(seconds * 44100), 1, 44100, false);

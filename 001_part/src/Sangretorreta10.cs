@@ -15,9 +15,9 @@ public class Sangretorreta10 : MonoBehaviour {
 	public GameObject Health;
 	public bool DropPending = true;
 	/// <summary>
-	/// Static: every Sangretorreta10 shares this health, so a hit on one lowers it for all.
+	/// Each Sangretorreta10 has its own health, so a hit on one lowers only its own.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 		
 	void OnCollisionEnter (Collision collision) 
 	{
@@ -59,8 +59,8 @@ public class Sangretorreta10 : MonoBehaviour {
 			humito.particleEmitter.emit = true;
 		}
 	
-		if (liveturret <= 0) {
-			// Starts a new dieturret every frame while health stays at or below zero.
+		if (liveturret <= 0 && DropPending) {
+			// dieturret clears DropPending as it starts, so it starts once.
 			StartCoroutine(dieturret());
 		}
 	}
@@ -76,7 +76,7 @@ public class Sangretorreta10 : MonoBehaviour {
 			audio.Play();
 		}
 		Explosion.gameObject.active = true;
-		// The flag keeps the health drop to one, since dieturret starts repeatedly.
+		// The flag keeps the health drop to one and dieturret to one start.
 		if (DropPending) {
 			DropPending = false;
 			Instantiate(Health,transform.position, transform.rotation);

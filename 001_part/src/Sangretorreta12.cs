@@ -13,9 +13,9 @@ public class Sangretorreta12: MonoBehaviour {
 	public GameObject Enemi;
 	public GameObject Health;
 	/// <summary>
-	/// Static, so every turret using this script shares one health value.
+	/// This turret's own health.
 	/// </summary>
-	public static int liveturret=100;
+	public int liveturret=100;
 	public bool canSpawnHealth=true;
 		
 	public void OnCollisionEnter(Collision collision) {//proceso de vidas de torretas
@@ -51,9 +51,8 @@ public class Sangretorreta12: MonoBehaviour {
 			humito.particleEmitter.emit = true;
 	}
 
-		// Still true on every frame after death, so a new dieturret starts each frame until canete
-		// is destroyed.
-		if(liveturret<=0){
+		// dieturret clears canSpawnHealth as it starts, so it starts once.
+		if(liveturret<=0 && canSpawnHealth){
 			StartCoroutine(dieturret());
 	}
 	}
@@ -66,7 +65,7 @@ public class Sangretorreta12: MonoBehaviour {
 			audio.Play();
 		}
 			Explosion.gameObject.active =true;
-		// Keeps the pickup to one per turret despite the repeated dieturret runs.
+		// Keeps the pickup, and dieturret, to one per turret.
 		if(canSpawnHealth==true){
 			canSpawnHealth=false;
 			Instantiate(Health, transform.position, transform.rotation);

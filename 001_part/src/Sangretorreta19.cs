@@ -28,18 +28,13 @@ public class Sangretorreta19 : MonoBehaviour
 	public bool uno;
 
 	/// <summary>
-	/// Static: all instances of this class share one health value, set to 100 once when the type
-	/// loads, not once per turret.
+	/// Each turret's own health, set to 100 when it is made.
 	/// </summary>
-	public static int liveturret;
+	public int liveturret;
 
 	public Sangretorreta19()
 	{
 		uno = true;
-	}
-
-	static Sangretorreta19()
-	{
 		liveturret = 100;
 	}
 
@@ -85,8 +80,8 @@ public class Sangretorreta19 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// While health is at or below zero, another dieturret coroutine starts every frame.
-		if (liveturret <= 0)
+		// dieturret clears uno as it starts, so it starts once.
+		if (liveturret <= 0 && uno)
 		{
 			StartCoroutine(dieturret());
 		}
@@ -94,8 +89,7 @@ public class Sangretorreta19 : MonoBehaviour
 
 	public System.Collections.IEnumerator dieturret()
 	{
-		// The kill is counted only while no clip plays, which skips the per-frame repeats during
-		// playback.
+		// The kill is counted only while no clip plays.
 		if (!audio.isPlaying)
 		{
 			PuntajeScreen.KillOkTOR = true;
@@ -104,7 +98,7 @@ public class Sangretorreta19 : MonoBehaviour
 			audio.Play();
 		}
 		Explosion.gameObject.active = true;
-		// uno keeps the pickup to one spawn across the repeated coroutines.
+		// uno keeps the pickup, and dieturret, to one per turret.
 		if (uno)
 		{
 			uno = false;

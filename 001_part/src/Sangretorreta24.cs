@@ -5,7 +5,7 @@ using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
-/// Collisions lower the shared health. Update turns on damage effects by threshold and starts the
+/// Collisions lower the turret's health. Update turns on damage effects by threshold and starts the
 /// explosion sequence at zero.
 /// </summary>
 [Serializable]
@@ -36,10 +36,9 @@ public class Sangretorreta24 : MonoBehaviour
 	public Sangretorreta24() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is static, so every instance of this class reads and lowers one value, which starts at
-	/// 100.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -87,9 +86,8 @@ public class Sangretorreta24 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// This runs every frame while health is at or below zero. The sequence below therefore
-		// guards its one-time steps.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -127,8 +125,7 @@ public class Sangretorreta24 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// The flag keeps the health pickup to one per instance even though the
-					// sequence restarts.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

@@ -32,10 +32,9 @@ public class Sangretorreta25 : MonoBehaviour
 	public Sangretorreta25() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is static and shared by every instance of this class. It starts at 100 and is never
-	/// reset here.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -82,8 +81,8 @@ public class Sangretorreta25 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// Health stays at or below zero, so this starts a new sequence every frame after death.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -113,8 +112,7 @@ public class Sangretorreta25 : MonoBehaviour
 				switch (_state)
 				{
 				default:
-					// The kill is counted and the sound is played only when no clip is playing,
-					// which limits recounts while restarts overlap.
+					// The kill is counted and the sound played only when no clip is playing.
 					if (!turret.audio.isPlaying)
 					{
 						PuntajeScreen.KillOkTOR = true;
@@ -123,7 +121,7 @@ public class Sangretorreta25 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// Clearing the flag first blocks further pickups from later restarts.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

@@ -32,9 +32,9 @@ public class Sangretorreta26 : MonoBehaviour
 	public Sangretorreta26() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is one static value for all instances. A hit on any of them lowers it for all.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -80,9 +80,8 @@ public class Sangretorreta26 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// This repeats each frame once health is zero or less. The sequence steps below must
-		// tolerate multiple starts.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -112,8 +111,7 @@ public class Sangretorreta26 : MonoBehaviour
 				switch (_state)
 				{
 				default:
-					// The audio check keeps overlapping restarts from recounting the kill while
-					// the explosion clip plays.
+					// The kill is counted and the sound played only when no clip is playing.
 					if (!turret.audio.isPlaying)
 					{
 						PuntajeScreen.KillOkTOR = true;
@@ -122,7 +120,7 @@ public class Sangretorreta26 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// This one-shot flag allows a single health drop per instance.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

@@ -32,9 +32,9 @@ public class Sangretorreta27 : MonoBehaviour
 	public Sangretorreta27() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is shared by all instances through static storage, with a starting value of 100.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -80,8 +80,8 @@ public class Sangretorreta27 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// This stays true every frame after death, so dieturret is started repeatedly.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -111,8 +111,7 @@ public class Sangretorreta27 : MonoBehaviour
 				switch (_state)
 				{
 				default:
-					// The kill is counted only when no clip is playing, which keeps repeated
-					// starts from each adding a kill during the sound.
+					// The kill is counted and the sound played only when no clip is playing.
 					if (!turret.audio.isPlaying)
 					{
 						PuntajeScreen.KillOkTOR = true;
@@ -121,7 +120,7 @@ public class Sangretorreta27 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// The flag drops before spawning, so only the first pass creates a pickup.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

@@ -32,9 +32,9 @@ public class Sangretorreta28 : MonoBehaviour
 	public Sangretorreta28() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is static, so all instances share it. It begins at 100.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -82,9 +82,8 @@ public class Sangretorreta28 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// Health does not rise again here, so the sequence is restarted every frame after reaching
-		// zero.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -114,8 +113,7 @@ public class Sangretorreta28 : MonoBehaviour
 				switch (_state)
 				{
 				default:
-					// Skipping this block while a clip plays keeps a restart from counting another
-					// kill mid-explosion.
+					// The kill is counted and the sound played only when no clip is playing.
 					if (!turret.audio.isPlaying)
 					{
 						PuntajeScreen.KillOkTOR = true;
@@ -124,7 +122,7 @@ public class Sangretorreta28 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// This guard limits the health pickup to one per instance across restarts.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

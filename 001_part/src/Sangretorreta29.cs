@@ -32,9 +32,9 @@ public class Sangretorreta29 : MonoBehaviour
 	public Sangretorreta29() => CanSpawnHealth = true;
 
 	/// <summary>
-	/// This is a static field, so one health value serves every instance, starting from 100.
+	/// This turret's own health, starting at 100.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -82,8 +82,8 @@ public class Sangretorreta29 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		// At zero or below this fires on every frame, restarting the sequence.
-		if (!(liveturret > 0))
+		// The sequence clears CanSpawnHealth as it starts, so it starts once.
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine_Auto(self.dieturret());
 		}
@@ -113,8 +113,7 @@ public class Sangretorreta29 : MonoBehaviour
 				switch (_state)
 				{
 				default:
-					// The kill count and sound are gated on silence, so overlapping restarts add
-					// no kill while the clip plays.
+					// The kill is counted and the sound played only when no clip is playing.
 					if (!turret.audio.isPlaying)
 					{
 						PuntajeScreen.KillOkTOR = true;
@@ -123,7 +122,7 @@ public class Sangretorreta29 : MonoBehaviour
 						turret.audio.Play();
 					}
 					turret.Explosion.gameObject.active = true;
-					// Clearing the flag before instantiating ensures one pickup per instance.
+					// Cleared on the first pass: one pickup, and one start of the sequence.
 					if (turret.CanSpawnHealth)
 					{
 						turret.CanSpawnHealth = false;

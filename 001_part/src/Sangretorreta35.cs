@@ -27,16 +27,12 @@ public class Sangretorreta35 : MonoBehaviour
     public bool uno;
 
     /// <summary>
-    /// Static, so every Sangretorreta35 shares one health value. It is set to 100 once for the
-    /// class, not for each spawned turret.
+    /// This turret's own health, from 100.
     /// </summary>
-    public static int liveturret;
+    public int liveturret = 100;
 
     public Sangretorreta35() => 
 		this.uno = true;
-    
-    static Sangretorreta35() => 
-        liveturret = 100;
     
     public virtual void OnCollisionEnter(Collision collision)
     {
@@ -80,7 +76,7 @@ public class Sangretorreta35 : MonoBehaviour
         {
             humito.particleEmitter.emit = true;
         }
-        if (!(liveturret > 0))
+        if (!(liveturret > 0) && uno)
         {
             StartCoroutine_Auto(dieturret());
         }
@@ -99,7 +95,7 @@ public class Sangretorreta35 : MonoBehaviour
         }
         Explosion.gameObject.active = true;
 
-        // Only one Health pickup spawns per instance, however often this coroutine runs.
+        // Cleared on the first run: one Health pickup, and Update starts this only once.
         if (uno == true)
         {
             uno = false;

@@ -26,9 +26,9 @@ public class Sangretorreta4 : MonoBehaviour
 	public bool HealthSpawnPending = true;
 
 	/// <summary>
-	/// Static: all instances of this class share one health value.
+	/// This turret's own health.
 	/// </summary>
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public void OnCollisionEnter(Collision collision)
 	{
@@ -71,7 +71,7 @@ public class Sangretorreta4 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		if (!(liveturret > 0))
+		if (!(liveturret > 0) && HealthSpawnPending)
 		{
 			StartCoroutine(dieturret());
 		}
@@ -79,8 +79,7 @@ public class Sangretorreta4 : MonoBehaviour
 
 	public System.Collections.IEnumerator dieturret()
 	{
-		// Update starts this every frame at zero health; the first run starts the clip, so runs
-		// during playback skip the kill count.
+		// Update starts this once, at zero health, while HealthSpawnPending is set.
 		if (!GetComponent<AudioSource>().isPlaying)
 		{
 			PuntajeScreen.KillOkTOR = true;
@@ -91,7 +90,7 @@ public class Sangretorreta4 : MonoBehaviour
 		Explosion.gameObject.active = true;
 		if (HealthSpawnPending)
 		{
-			// Cleared before spawning so repeated runs create only one pickup.
+			// Cleared before spawning, so one pickup spawns and Update starts this once.
 			HealthSpawnPending = false;
 			Instantiate(Health, transform.position, transform.rotation);
 		}

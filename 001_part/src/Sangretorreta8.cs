@@ -6,8 +6,7 @@ using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
-/// Turret health, damage effects and death for this turret. Health is static, so every turret using
-/// this script shares one value, and a hit on any of them lowers it for all.
+/// Turret health, damage effects and death for this turret. Each turret has its own health.
 /// </summary>
 [Serializable]
 public class Sangretorreta8 : MonoBehaviour
@@ -32,7 +31,7 @@ public class Sangretorreta8 : MonoBehaviour
 
 	public GameObject Health;
 
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public bool CanSpawnHealth;
 
@@ -87,7 +86,7 @@ public class Sangretorreta8 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		if (!(liveturret > 0))
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine(dieturret());
 		}
@@ -104,7 +103,7 @@ public class Sangretorreta8 : MonoBehaviour
 			base.audio.Play();
 		}
 		Explosion.gameObject.active = true;
-		// The flag limits repeated calls to one health pickup per instance.
+		// Cleared on the first call: one health pickup, and Update starts this only once.
 		if (CanSpawnHealth)
 		{
 			CanSpawnHealth = false;

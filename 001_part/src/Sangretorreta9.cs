@@ -6,8 +6,7 @@ using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
-/// Same as Sangretorreta8, with its own static health. That value is shared by every turret using
-/// this script and is separate from Sangretorreta8's.
+/// Same as Sangretorreta8, each turret with its own health.
 /// </summary>
 [Serializable]
 public class Sangretorreta9 : MonoBehaviour
@@ -32,7 +31,7 @@ public class Sangretorreta9 : MonoBehaviour
 
 	public GameObject Health;
 
-	public static int liveturret = 100;
+	public int liveturret = 100;
 
 	public bool CanSpawnHealth;
 
@@ -85,7 +84,7 @@ public class Sangretorreta9 : MonoBehaviour
 		{
 			humito.particleEmitter.emit = true;
 		}
-		if (!(liveturret > 0))
+		if (!(liveturret > 0) && CanSpawnHealth)
 		{
 			StartCoroutine(dieturret());
 		}
@@ -102,7 +101,7 @@ public class Sangretorreta9 : MonoBehaviour
 			base.audio.Play();
 		}
 		Explosion.gameObject.active = true;
-		// Only the first call spawns a pickup.
+		// Cleared on the first call: one health pickup, and Update starts this only once.
 		if (CanSpawnHealth)
 		{
 			CanSpawnHealth = false;

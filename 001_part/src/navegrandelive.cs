@@ -35,10 +35,9 @@ public class navegrandelive : MonoBehaviour
 	public GameObject escombro14;
 	public GameObject escombro15;
 	/// <summary>
-	/// Static, so every navegrandelive in the scene shares this one health pool from 200, and
-	/// nothing here resets it.
+	/// This ship's own health, from 200.
 	/// </summary>
-	public static int liveturret = 200;
+	public int liveturret = 200;
 	public static bool notshoot = false;
 
 	/// <summary>

@@ -34,9 +34,9 @@ public class navegrandelive1 : MonoBehaviour
 	public GameObject escombro14;
 	public GameObject escombro15;
 	/// <summary>
-	/// Static: all navegrandelive1 instances share this pool from 200; nothing here restores it.
+	/// This ship's own health, from 200.
 	/// </summary>
-	public static int liveturret = 200;
+	public int liveturret = 200;
 	public static bool notshoot = false;
 
 	/// <summary>
