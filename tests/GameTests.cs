@@ -220,23 +220,30 @@ public class GameTests : HostTest
 	public void TargetLockAimsAtNearestEnemyAndUnderMouse()
 	{
 		GameObject player = Make("player"), aim = Make("aim"), selection = Make("selection");
-		GameObject near = Make("near"), far = Make("far");
-		near.tag = far.tag = "Enemy";
-		near.transform.position = new Vector3(10f, 0f, 10f);
-		far.transform.position = new Vector3(0f, 0f, 30f);
 		GameObject particles = Make("particles", typeof(ParticleEmitter));
 		Iman iman = Make("iman", typeof(Iman)).GetComponent<Iman>();
 		iman.miPersonaje = player;
 		iman.objet = aim;
 		iman.seleccion = selection;
 		iman.par = particles.particleEmitter;
+		aim.transform.rotation = Quaternion.Euler(20f, 30f, 0f);
+		selection.transform.rotation = Quaternion.Euler(0f, 0f, 50f);
+		StandIn.HoldKey("c", true);
+		Frames(1);
+		Assert.True(Quaternion.Angle(aim.transform.rotation, selection.transform.rotation) < 0.1f);
+		StandIn.HoldKey("c", false);
+
+		GameObject near = Make("near"), far = Make("far");
+		near.tag = far.tag = "Enemy";
+		near.transform.position = new Vector3(10f, 0f, 10f);
+		far.transform.position = new Vector3(0f, 0f, 30f);
 		Frames(1);
 		Assert.Equal(45f, aim.transform.eulerAngles.y, 1);
 		Assert.Equal(near.transform.position, UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().First(t => t.name == "particles(Clone)").position);
-		Assert.Equal(0f, selection.transform.eulerAngles.y, 1);
+		Assert.Equal(30f, selection.transform.eulerAngles.y, 1);
 		StandIn.HoldKey("c", true);
 		Frames(1);
-		Assert.InRange(selection.transform.eulerAngles.y, 40f, 46f);
+		Assert.Equal(45f, selection.transform.eulerAngles.y, 1);
 
 		GameObject cam = Make("camera", typeof(Camera));
 		cam.tag = "MainCamera";
@@ -246,13 +253,16 @@ public class GameTests : HostTest
 		StandIn.MousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		Iman2 iman2 = Make("iman2", typeof(Iman2)).GetComponent<Iman2>();
 		iman2.objet = Make("aim2");
+		iman2.objet.transform.position = new Vector3(10f, 5f, 0f);
 		iman2.seleccion = Make("selection2");
+		iman2.seleccion.transform.rotation = Quaternion.Euler(0f, 0f, 50f);
 		iman2.par = particles.particleEmitter;
 		StandIn.HoldKey("mouse 2", true);
 		Frames(1);
 		Assert.Same(target, iman2.objecto);
 		Assert.Contains("Hit something", StandIn.Log);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>(), t => t.name == "particles(Clone)" && t.position == new Vector3(0f, 0f, 19.5f));
+		Assert.True(Quaternion.Angle(iman2.objet.transform.rotation, iman2.seleccion.transform.rotation) < 0.1f);
 	}
 
 	[Fact]
@@ -293,9 +303,11 @@ public class GameTests : HostTest
 		Frames(100);
 		Assert.Equal(90f, look.transform.eulerAngles.y, 1);
 		Assert.Equal(seg.transform.position, seg.nave.transform.position);
-		Assert.Equal(seg.transform.rotation.y, seg.nave.transform.rotation.y, 2);
-		Assert.Equal(ut.transform.rotation.y, tower.transform.rotation.y, 1);
-		Assert.Equal(ut.transform.rotation.x, cannon.transform.rotation.x, 1);
+		Assert.Equal(90f, seg.nave.transform.eulerAngles.y, 1);
+		Assert.Equal(0f, seg.nave.transform.eulerAngles.x, 1);
+		Assert.Equal(ut.transform.eulerAngles.y, tower.transform.eulerAngles.y, 1);
+		Assert.Equal(ut.transform.eulerAngles.z, tower.transform.eulerAngles.z, 1);
+		Assert.Equal(ut.transform.eulerAngles.x, cannon.transform.eulerAngles.x, 1);
 		Assert.Equal(30f, xs.transform.eulerAngles.x, 1);
 		Assert.Equal(30f, ys.transform.eulerAngles.y, 1);
 	}

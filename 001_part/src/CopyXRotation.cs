@@ -12,11 +12,11 @@ public class CopyXRotation : MonoBehaviour
 
 	public void Update()
 	{
-		// Raw quaternion x component, not a pitch angle. movimientoX keeps its y, z and w.
-		float x = base.transform.rotation.x;
-		Quaternion rotation = this.movimientoX.transform.rotation;
+		// The pitch angle in degrees; movimientoX keeps its Y and Z angles.
+		float x = base.transform.eulerAngles.x;
+		Vector3 rotation = this.movimientoX.transform.eulerAngles;
 		rotation.x = x;
-		this.movimientoX.transform.rotation = rotation;
+		this.movimientoX.transform.eulerAngles = rotation;
 	}
 
 	public void Main()

@@ -12,12 +12,11 @@ public class CopyYRotation : MonoBehaviour
 
 	public void Update()
 	{
-		// This is the raw quaternion y component, not an angle in degrees. nave's x, z and w stay
-		// unchanged.
-		float y = base.transform.rotation.y;
-		Quaternion rotation = this.nave.transform.rotation;
+		// The Y angle in degrees; nave's X and Z angles stay unchanged.
+		float y = base.transform.eulerAngles.y;
+		Vector3 rotation = this.nave.transform.eulerAngles;
 		rotation.y = y;
-		this.nave.transform.rotation = rotation;
+		this.nave.transform.eulerAngles = rotation;
 	}
 
 	public void Main()

@@ -38,20 +38,22 @@ public class Iman : MonoBehaviour
     {
         CalcularEnemigoCercano();
         GameObject enemigoM = CalcularEnemigoCercano();
-        // Throws when no enemy exists, since enemigoM is then null.
-        objet.transform.LookAt(enemigoM.transform, Vector3.up);
+        // With no enemy there is nothing to aim at or mark.
+        if (enemigoM != null)
+        {
+            objet.transform.LookAt(enemigoM.transform, Vector3.up);
 
-        // Spawns a new particle object every frame, so instances pile up unless they remove
-        // themselves.
-        Instantiate(par, enemigoM.transform.position, enemigoM.transform.rotation);
+            // Spawns a new particle object every frame, so instances pile up unless they remove
+            // themselves.
+            Instantiate(par, enemigoM.transform.position, enemigoM.transform.rotation);
+        }
 
         
             if (Input.GetKeyDown("c"))
             {
-                Quaternion rotacion = seleccion.transform.rotation;
-                // Copying single quaternion components one at a time yields the aim rotation only
-                // once all of x, y and z are copied; w stays from seleccion, so the result is
-                // exact only when both w values match.
+                // rotacion starts from objet's rotation, w included, so seleccion ends with the
+                // aim rotation once x, y and z are copied.
+                Quaternion rotacion = objet.transform.rotation;
                 rotacion.y = objet.transform.rotation.y;
                 seleccion.transform.rotation = rotacion;
                 rotacion = seleccion.transform.rotation;

@@ -25,10 +25,10 @@ public class Iman2 : MonoBehaviour
             // Particles and the rotation copy happen only for hits tagged "Enemy".
             if (enemigoE.tag == "Enemy"){
                 Instantiate(par, hit.point, Quaternion.LookRotation(hit.normal));
-                // "mouse 2" is the middle button; the copy keeps seleccion's own w component.
+                // "mouse 2" is the middle button; the copy starts from objet's rotation, w included.
                 if (Input.GetKeyDown("mouse 2")){
                     print("Hit something");
-                    Quaternion rotacion = seleccion.transform.rotation;
+                    Quaternion rotacion = objet.transform.rotation;
                     rotacion.y = objet.transform.rotation.y;
                     seleccion.transform.rotation = rotacion;
                     rotacion = seleccion.transform.rotation;

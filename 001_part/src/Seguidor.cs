@@ -16,11 +16,11 @@ public class Seguidor : MonoBehaviour
 	{
 		// Faces target first so its rotation can be handed to nave.
 		base.transform.LookAt(this.target);
-		float y = base.transform.rotation.y;
-		Quaternion rotation = this.nave.transform.rotation;
-		// Raw quaternion y component only, not a Y angle.
+		float y = base.transform.eulerAngles.y;
+		Vector3 rotation = this.nave.transform.eulerAngles;
+		// The Y angle only: nave takes this object's yaw.
 		rotation.y = y;
-		this.nave.transform.rotation = rotation;
+		this.nave.transform.eulerAngles = rotation;
 		// Each axis is written back to nave before the next one is read. The net result is that
 		// nave's position equals this object's position.
 		float x = base.transform.position.x;

@@ -40,7 +40,7 @@ public class aumentaturbo : MonoBehaviour {
 		audio.clip = sonidoturbo;
 		audio.Stop();	
 		}
-		if(turbo == 0)
+		if(turbo <= 0)
 		{
 			acturbo = 3;
 			TurboEffect.gameObject.active = false;

@@ -16,20 +16,20 @@ public class ultimotorreta : MonoBehaviour
 
 	public void Update()
 	{
-		// Raw quaternion components: y and z go to miTorreta, x goes to miCanion.
-		float y = base.transform.rotation.y;
-		Quaternion rotation = this.miTorreta.transform.rotation;
+		// Euler angles: y and z go to miTorreta, x goes to miCanion.
+		float y = base.transform.eulerAngles.y;
+		Vector3 rotation = this.miTorreta.transform.eulerAngles;
 		rotation.y = y;
-		this.miTorreta.transform.rotation = rotation;
-		float x = base.transform.rotation.x;
-		Quaternion rotation3 = this.miCanion.transform.rotation;
+		this.miTorreta.transform.eulerAngles = rotation;
+		float x = base.transform.eulerAngles.x;
+		Vector3 rotation3 = this.miCanion.transform.eulerAngles;
 		rotation3.x = x;
-		this.miCanion.transform.rotation = rotation3;
-		float z = base.transform.rotation.z;
+		this.miCanion.transform.eulerAngles = rotation3;
+		float z = base.transform.eulerAngles.z;
 		// miTorreta is read again, so the y written above is kept.
-		Quaternion rotation5 = this.miTorreta.transform.rotation;
+		Vector3 rotation5 = this.miTorreta.transform.eulerAngles;
 		rotation5.z = z;
-		this.miTorreta.transform.rotation = rotation5;
+		this.miTorreta.transform.eulerAngles = rotation5;
 	}
 
 	public void Main()
