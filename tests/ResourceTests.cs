@@ -100,14 +100,18 @@ public class ResourceTests : ProjectTest
 
 		Make("AssetBundleManager").AddComponent("AssetBundleManager");
 		ResourceManager.StartLoadCounter();
-		MeshDR a = new MeshDR(), b = new MeshDR();
+		MeshDR a = new MeshDR(), b = new MeshDR(), notInBundle = new MeshDR(), noBundle = new MeshDR();
 		MaterialDR m = new MaterialDR();
+		ResourceManager.LoadAssetBundleResource(url + "rock_Mesh.unity3d", "nosuchmesh", notInBundle);
+		File.WriteAllText(Path.Combine(Project, "bundles", "junk_Mesh.unity3d"), "not a bundle");
+		ResourceManager.LoadAssetBundleResource(url + "junk_Mesh.unity3d", "rockmesh", noBundle);
 		ResourceManager.LoadAssetBundleResource(url + "rock_Mesh.unity3d", "rockmesh", a);
 		ResourceManager.LoadAssetBundleResource(url + "rock_Mesh.unity3d", "rockmesh", b);
 		ResourceManager.LoadAssetBundleResource(url + "rock_Mat.unity3d", "rockmat", m);
 		Assert.Equal(0f, ResourceManager.GetLoadProgress());
-		Frames(5);
+		Frames(9);
 		Assert.True(a.Loaded && b.Loaded && m.Loaded);
+		Assert.Null(notInBundle.Source ?? noBundle.Source);
 		Assert.Same(a.Source, b.Source);
 		Assert.Equal(4, a.Source.vertexCount);
 		Assert.Equal(1f, ResourceManager.GetLoadProgress());

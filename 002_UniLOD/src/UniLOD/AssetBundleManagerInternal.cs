@@ -119,12 +119,16 @@ namespace UniLOD {
 				yield return www;
 			};
 			
-			//Load asset
-			if (LoadAsync) {
+			//Load asset; a bundle that could not be read loads nothing
+			if (www.assetBundle == null) {
+				FinalizeLoading(null, Key, DR);
+			}
+			else if (LoadAsync) {
 				StartCoroutine(LoadFromBundleAsync(www.assetBundle, AssetName, Key, DR));
 			}
 			else {
 				FinalizeLoading(www.assetBundle.Load(AssetName, DR.GetSourceType()), Key, DR);
+				www.assetBundle.Unload(false);
 			}
 			
 			// With async loading the bundle stays in use by the coroutine; LoadFromBundleAsync
@@ -156,7 +160,7 @@ namespace UniLOD {
 			DR.SetSrc(LoadedData);
 			
 			//If this resource is a material, store an instance of each non-null texture set on this material
-			if (LoadedData.GetType() == typeof(Material)) {
+			if (LoadedData != null && LoadedData.GetType() == typeof(Material)) {
 				//Get a list of possible texture properties for a material
 				int LengthOfPropertyList = global::MaterialDR.PossibleTextureProperties.Length;
 				
