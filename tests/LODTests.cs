@@ -138,6 +138,19 @@ public class LODTests : HostTest
 		group.RemoveModel(b, false);
 		Assert.Equal(4, group.GetMesh().vertexCount);
 		Assert.Equal(Vector3.zero, group.transform.position);
+
+		UnityEngine.Object.DestroyImmediate(b.GetComponent<MeshCollider>());
+		group.AddModels(new[] { b });
+		Mesh collider = group.GetComponent<MeshCollider>().sharedMesh;
+		Assert.Equal(4, collider.vertexCount);
+		Assert.Equal(new Vector3(-2f, 0f, 0f), collider.vertices[0]);
+
+		group.RemoveModel(b, false);
+		((MeshCollider)b.gameObject.AddComponent(typeof(MeshCollider))).sharedMesh = b.GetLODMeshAsset(0);
+		a.GetComponent<MeshCollider>().sharedMesh = Quad("hull");
+		group.AddModels(new[] { b });
+		Assert.Equal(8, group.GetComponent<MeshCollider>().sharedMesh.vertexCount);
+		Assert.NotSame(group.GetMesh(), group.GetComponent<MeshCollider>().sharedMesh);
 	}
 
 	[Fact]
@@ -163,6 +176,8 @@ public class LODTests : HostTest
 		GameObject a = Make("a", typeof(MeshFilter), typeof(MeshRenderer)), b = Make("b", typeof(MeshFilter), typeof(MeshRenderer));
 		a.GetComponent<MeshFilter>().sharedMesh = Quad("qa");
 		b.GetComponent<MeshFilter>().sharedMesh = Quad("qb");
+		a.GetComponent<MeshFilter>().sharedMesh.normals = new Vector3[0];
+		b.GetComponent<MeshFilter>().sharedMesh.tangents = new Vector4[0];
 		a.renderer.sharedMaterial = Textured("Bumped Diffuse", Color.red, 8);
 		b.renderer.sharedMaterial = Textured("Diffuse", Color.blue, 8);
 		b.transform.position = new Vector3(0f, 0f, 10f);
@@ -230,10 +245,12 @@ public class LODTests : HostTest
 		Transform[] shared = { arms[0], legs[1], arms[1] };
 		Matrix4x4[] poses = Poses(shared, 9f);
 		GameObject[] parts = { Skinned(arms, "arm").gameObject, Skinned(legs, "leg").gameObject };
+		SkinnedMeshRenderer twin = Skinned(arms, "arm");
+		twin.sharedMesh = parts[0].GetComponent<SkinnedMeshRenderer>().sharedMesh;
 		Mesh combined;
 		Vector3 center;
-		ModelCombine.CombineSkinned(parts, shared, poses, true, out combined, out center);
-		Assert.Equal(new[] { 2, 2, 2, 2, 1, 1, 1, 1 }, combined.boneWeights.Select(w => w.boneIndex0));
+		ModelCombine.CombineSkinned(parts.Append(twin.gameObject).ToArray(), shared, poses, true, out combined, out center);
+		Assert.Equal(new[] { 2, 2, 2, 2, 1, 1, 1, 1, 2, 2, 2, 2 }, combined.boneWeights.Select(w => w.boneIndex0));
 		Assert.Equal(poses, combined.bindposes);
 
 		ModelCombine.CombineSkinned(parts, null, null, true, out combined, out center);
@@ -275,6 +292,8 @@ public class LODTests : HostTest
 		Assert.Equal(new[] { Poses(a, 3f)[2], Poses(b, 3f)[1], Poses(b, 3f)[2] }, poses.Skip(2));
 
 		ModelCombine.RemoveBonesFromSkeleton(Skinned(a, "arm"), new[] { a[2] }, new[] { "spine" }, out bones, out poses);
+		Frames(1);
+		Assert.False(a[2]);
 		Assert.Equal(new[] { a[0], a[1] }, bones);
 		Assert.Equal(Poses(a, 3f).Take(2), poses);
 	}

@@ -202,10 +202,9 @@ namespace UniLOD {
                             }
                         }
                     } else {
-                        // This flag is also set for plain models. CreateNewPrefab therefore takes
-                        // the ColliderIsHQMesh branch for them as well, and ColliderIsHQMesh stays
-                        // false after Clear.
-                        IsLODModelInternal = true;
+                        // A plain model: CreateNewPrefab compares its collider with the chosen
+                        // highest quality mesh.
+                        IsLODModelInternal = false;
                         bool MultipleMeshes = false;
 
                         for (int i = 0; i < Components.Length; i++) {
@@ -381,10 +380,10 @@ namespace UniLOD {
 
             EditorGUILayout.BeginVertical();
             EditorGUILayout.BeginHorizontal();
-            GeneratePrefab = GUILayout.Toggle(GeneratePrefab, "Generate new prefab", GUI.skin.button);
+            GeneratePrefab = GUILayout.Toggle(GeneratePrefab, "Generate new prefab", GUI.skin.button) || GeneratePrefab;
             // Second toggle of the radio pair: pressing "Replace" sets GeneratePrefab to false,
-            // and pressing "Generate" sets it back to true.
-            GeneratePrefab = !GUILayout.Toggle(!GeneratePrefab, "Replace the prefab", GUI.skin.button);
+            // and pressing "Generate" sets it back to true; pressing the active one keeps it.
+            GeneratePrefab = !GUILayout.Toggle(!GeneratePrefab, "Replace the prefab", GUI.skin.button) && GeneratePrefab;
 
             // Replacing is only allowed for prefabs, so for anything else the choice is forced
             // back to generating a new prefab and the user is told why.

@@ -1263,10 +1263,11 @@ namespace UniLOD
 									FoundChild = true;
 									break;
 								}
+							}
 
-								if (!FoundChild) {
-									return null;
-								}
+							// A parent missing from the selection: this group is not a duplicate.
+							if (!FoundChild) {
+								break;
 							}
 						}
 						// The first group with the same parent set decides the result: a size or
@@ -1312,7 +1313,7 @@ namespace UniLOD
 					}
 				}
 			}
-			ModelsToReorder = NewArray;
+			NewArray.CopyTo(ModelsToReorder, 0);
 		}
 
 		/// <summary>

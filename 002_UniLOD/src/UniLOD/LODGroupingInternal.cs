@@ -221,7 +221,7 @@ namespace UniLOD
                             // Type 1 survives only while every collider mesh is the same object as
                             // that model's render mesh; a single differing mesh forces a separate
                             // combine.
-                            ColliderCombineType = 1;
+                            ColliderCombineType = Mathf.Max(ColliderCombineType, 1);
                             if (Models[i].ColliderMesh != MeshArray[i])
                             {
                                 ColliderCombineType = 2;
@@ -229,6 +229,11 @@ namespace UniLOD
                             ColliderMeshes.Add(Models[i].ColliderMesh);
                             ColliderMatrixs.Add(MatrixArray[i]);
                         }
+                    }
+                    // Models without a collider must not collide through the combined render mesh.
+                    if (ColliderCombineType == 1 && ColliderMeshes.Count != Models.Length)
+                    {
+                        ColliderCombineType = 2;
                     }
                 }
 
@@ -296,6 +301,13 @@ namespace UniLOD
                         // A null material array and zero texture sizes are passed, so this combine
                         // is used only for geometry and the texture outputs are ignored.
                         ModelCombine.CombineStatic(ColliderMeshes.ToArray(), ColliderMatrixs.ToArray(), null, 0, 0, out ColliderMesh, out tmp1, out tmp2, out tmp3);
+                        // Its vertices are relative to its own centre, tmp3; the group sits at Center.
+                        Vector3[] ColliderVertices = ColliderMesh.vertices;
+                        for (int i = 0; i < ColliderVertices.Length; i++)
+                        {
+                            ColliderVertices[i] += tmp3 - Center;
+                        }
+                        ColliderMesh.vertices = ColliderVertices;
                     }
 
                     MeshCollider CombinedCollider = (MeshCollider)gameObject.GetComponent(typeof(MeshCollider));

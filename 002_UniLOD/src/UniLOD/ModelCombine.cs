@@ -88,7 +88,7 @@ namespace UniLOD
 								// match and either both used a generated blank normal map or both
 								// point at the same normal map. Each generated blank is a new
 								// object, so a reference comparison alone would never match them.
-								if ((SubmeshesWithoutBump.Contains(i) && SubmeshesWithoutBump.Contains(j)) || BumpTextures[j] == BumpTexture)
+								if ((SubmeshesWithoutBump.Contains(i) && SubmeshesWithoutBump.Exists(s => TextureOffsets.ContainsKey(s) && TextureOffsets[s] == j)) || BumpTextures[j] == BumpTexture)
 								{
 									D = j;
 									break;
@@ -219,13 +219,13 @@ namespace UniLOD
 					}
 					
 					// Insert normals.
-					for (int j = 0; j < mesh.vertices.Length; j++)
+					for (int j = 0; j < MeshNormals.Length; j++)
 					{
 						Normals[CurrentOffset + j] = MatrixForNormals.MultiplyVector(MeshNormals[j]).normalized;
 					}
 					
 					// Insert tangents.
-					for (int j = 0; j < mesh.vertices.Length; j++)
+					for (int j = 0; j < MeshTangents.Length; j++)
 					{
 						Vector3 TempTangent = new Vector3(MeshTangents[j].x, MeshTangents[j].y, MeshTangents[j].z);
 						TempTangent = MatrixForNormals.MultiplyVector(TempTangent);
@@ -533,9 +533,8 @@ namespace UniLOD
 					BoneWeight[][] Reindexing = ReindexWeights(Meshes, SkinnedRenderers[KeyIndex].bones, NewBones);
 					for (int i = 0; i < Reindexing.Length; i++)
 					{
-						// A mesh asset shared by two objects would be added twice here, and
-						// Dictionary.Add throws on the duplicate key.
-						MeshReindexing.Add(Meshes[i], Reindexing[i]);
+						// A mesh asset shared by two objects is reindexed the same way each time.
+						MeshReindexing[Meshes[i]] = Reindexing[i];
 					}
 				}
 			}
@@ -980,8 +979,8 @@ namespace UniLOD
 			{
 				Transform BoneToRemove = BonesOld[0].FindChild(BonesToRemoveLocations[i] + "/" + BonesToRemove[i].name);
 				// Destroy is deferred to the end of the frame, and in edit mode Unity refuses it.
-				// Here it is given the found Transform, which is null when the path is not found.
-				Object.Destroy(BoneToRemove);
+				// A bone is removed with its GameObject; nothing is found when the path is not.
+				Object.Destroy(BoneToRemove ? BoneToRemove.gameObject : null);
 			}
 			
 			// Create new bone list.
