@@ -101,6 +101,10 @@ public class LODTests : HostTest
 		Assert.True(model.MeshRenderer.enabled);
 		Assert.False(group.MeshRenderer.enabled);
 
+		model._LODDistances = new[] { 10f, 20f, 30f, 0f };
+		Assert.Equal(500f, model.FadeDistance);
+		Assert.Equal(new[] { 10f, 20f, 30f, 0f }, model.LODDistances);
+
 		LODModelInternal fading = Model("fading", Vector3.zero, LODModelInternal.LODType.FadeObject);
 		fading.ChangeLOD(2);
 		Assert.Same(fading.GetLODMeshAsset(LODQualityLevels.FadeLevel), fading.MeshFilter.sharedMesh);

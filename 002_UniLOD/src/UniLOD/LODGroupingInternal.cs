@@ -87,11 +87,11 @@ namespace UniLOD
         {
             get
             {
-                // The value -1 marks "not yet set", so assigning -1 makes the next read reset both
-                // the fade distance and the LOD distances to the defaults.
+                // The value -1 marks "not yet set", so assigning -1 makes the next read reset the
+                // fade distance to the default.
                 if (_FadeDistance == -1)
                 {
-                    InitDistances();
+                    _FadeDistance = LODQualityLevels.GetDefaultFadeDistance();
                 }
                 return _FadeDistance;
             }
@@ -126,8 +126,6 @@ namespace UniLOD
                 _LODDistances[i] = LODQualityLevels.GetDefaultDistance(i);
             }
             _LODDistances[(int)LODQualityLevels.Count] = 0;//shadow distance
-
-            _FadeDistance = LODQualityLevels.GetDefaultFadeDistance();
         }
 
         public void AddModels(LODModelInternal[] NewModels)

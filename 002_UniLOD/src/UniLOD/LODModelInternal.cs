@@ -141,7 +141,7 @@ namespace UniLOD
 			{
 				if(_FadeDistance == -1)
 				{
-                    InitDistances();
+                    _FadeDistance = LODQualityLevels.GetDefaultFadeDistance();
 				}
 				return _FadeDistance;
 			}
@@ -176,8 +176,6 @@ namespace UniLOD
                 _LODDistances[i] = LODQualityLevels.GetDefaultDistance(i);
             }
             _LODDistances[(int)LODQualityLevels.Count] = 0;//shadow distance
-
-            _FadeDistance = LODQualityLevels.GetDefaultFadeDistance();
         }
 
         //Assets
