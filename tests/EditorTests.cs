@@ -390,7 +390,8 @@ public class EditorTests : ProjectTest
 	[Fact]
 	public void SavedSceneParentsEachEntryOnTheNextLevelsEntry()
 	{
-		LODModelInternal model = LODTests.Model("a", Vector3.zero, LODModelInternal.LODType.ChangeLOD);
+		CommaDecimals();
+		LODModelInternal model = LODTests.Model("a", new Vector3(0.5f, 0f, 0f), LODModelInternal.LODType.ChangeLOD);
 		model.ParentAssetPath = "Assets/a.prefab";
 		LODGroupingInternal group = (LODGroupingInternal)Make("LOD_Group_High", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent("LODGrouping");
 		group.Init(0, 0, LODModelInternal.LODType.ChangeLOD, "Diffuse", 0, 64, 64);
@@ -405,5 +406,6 @@ public class EditorTests : ProjectTest
 		Assert.Equal(scene.SelectSingleNode("/Scene/Medium/Model/ID").InnerText, scene.SelectSingleNode("/Scene/High/Model/Parents").InnerText);
 		Assert.Equal(scene.SelectSingleNode("/Scene/Low/Model/ID").InnerText, scene.SelectSingleNode("/Scene/Medium/Model/Parents").InnerText);
 		Assert.Equal("LOD_Group_High_" + group.ID, scene.SelectSingleNode("/Scene/High/Model/Name").InnerText);
+		Assert.Equal("0.5;0;0", scene.SelectSingleNode("/Scene/Medium/Model/Position").InnerText);
 	}
 }

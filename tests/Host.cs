@@ -11,6 +11,7 @@ public abstract class HostTest
 {
 	protected HostTest()
 	{
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		StandIn.Reset();
 		playerscript.Score = 0;
 		Textobalas.Torretas = 0;
@@ -19,6 +20,15 @@ public abstract class HostTest
 		PuntajeScreen.KillOkTOR = false;
 		UltimoIman.findUpdate = false;
 		Activabalas.disparando = false;
+	}
+
+	/// <summary>A system locale that writes 0.5 as "0,5".</summary>
+	protected static void CommaDecimals()
+	{
+		System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		System.Globalization.CultureInfo.CurrentCulture = comma;
 	}
 
 	protected static GameObject Make(string name, params Type[] components)

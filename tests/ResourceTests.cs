@@ -138,7 +138,7 @@ public class ResourceTests : ProjectTest
 	/// <summary>A Resources scene as SaveScene lays it out: the Low level first; two High rocks under one Medium group under one Low group, and a fading bush.</summary>
 	static Camera StreamedScene()
 	{
-		foreach (string level in new[] { "Low", "Medium", "High", "bush" })
+		foreach (string level in new[] { "Low", "Medium", "High", "bush", "solo" })
 		{
 			AssetDatabase.CreateAsset(LODTests.Quad(level), "Assets/Resources/LOD/" + level + ".asset");
 		}
@@ -149,7 +149,7 @@ public class ResourceTests : ProjectTest
 		Directory.CreateDirectory("Assets/Resources/Scenes");
 		File.WriteAllText("Assets/Resources/Scenes/streamed.txt", "<Scene><SceneType>Resources</SceneType><DefaultLocation></DefaultLocation><Low>" + Model(1, "", 0, 0f, "Low", false)
 			+ "</Low><Medium>" + Model(2, "1", 0, 0f, "Medium", false) + "</Medium><High>" + Model(3, "2", 0, 0f, "High", true) + Model(4, "2", 0, -90f, "High", true)
-			+ Model(9, "", 1, 0f, "bush", false) + "</High></Scene>");
+			+ Model(5, "", 0, -40.5f, "solo", false) + Model(9, "", 1, 0f, "bush", false) + "</High></Scene>");
 		File.WriteAllText("Assets/Resources/Scenes/twolevels.txt", "<Scene><SceneType>Resources</SceneType><DefaultLocation></DefaultLocation><Low></Low><High></High></Scene>");
 		return Make("camera", typeof(Camera)).GetComponent<Camera>();
 	}
@@ -164,8 +164,9 @@ public class ResourceTests : ProjectTest
 	public void SceneStreamsTheLevelOfEachGroupAndFadesObjectsAsTheCameraMoves()
 	{
 		Camera camera = StreamedScene();
+		CommaDecimals();
 		SceneManagerInternal scene = Make("scene", typeof(SceneManagerInternal)).GetComponent<SceneManagerInternal>();
-		string[][] expected = { new[] { "High", "High", "bush" }, new[] { "Medium", "bush" }, new[] { "Low" }, new string[0] };
+		string[][] expected = { new[] { "High", "High", "bush", "solo" }, new[] { "Medium", "bush" }, new[] { "Low" }, new string[0] };
 		float[] distances = { 50f, 150f, 600f, 1500f };
 		for (int i = 0; i < distances.Length; i++)
 		{
@@ -189,7 +190,7 @@ public class ResourceTests : ProjectTest
 		Frames(4);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(MeshRenderer)));
 		Assert.Equal(new[] { "High", "High" }, UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Cast<MeshCollider>().Select(c => c.sharedMesh.name));
-		Assert.Equal(3, Count("rock(Clone)"));
+		Assert.Equal(4, Count("rock(Clone)"));
 
 		Assert.Equal("Error loading scene: Number of LOD levels in the scene file doesn't match with the current number.",
 			Assert.Throws<Exception>(() => scene.LoadScene("Scenes/twolevels", camera, false)).Message);

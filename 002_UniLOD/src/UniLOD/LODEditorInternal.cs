@@ -2468,7 +2468,7 @@ namespace UniLOD
 			string VectorString = "";
 
 			for (int i = 0; i < 3; i++) {
-				VectorString += Vector[i] + ";";
+				VectorString += Vector[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + ";";
 			}
 
 			VectorString = VectorString.TrimEnd(';');

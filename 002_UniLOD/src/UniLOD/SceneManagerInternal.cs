@@ -1001,8 +1001,8 @@ namespace UniLOD
 					{
 						for(int j = 0; j < LODSceneObjects[i].Length; j++)
 						{
-							// This pass only shows objects. Objects that should be hidden are
-							// hidden as a side effect of Show on their parent or child.
+							// Objects that should be hidden are hidden here, and as a side effect of
+							// Show on their parent or child.
 							if(ShouldShow[i][j] != LODSceneObjects[i][j].Active)
 							{
 								// Parents and children of shown object are hidden automatically, in Show
@@ -1010,6 +1010,8 @@ namespace UniLOD
 								// Show objects that should be visible but are not
 								if(!LODSceneObjects[i][j].Active)
 									LODSceneObjects[i][j].Show();
+								else
+									LODSceneObjects[i][j].Hide();
 							}
 						}
 					}
@@ -1272,7 +1274,7 @@ namespace UniLOD
 
 			for(int i = 0; i < Values.Length; i++)
 			{
-				Result[i] = float.Parse(Values[i]);
+				Result[i] = float.Parse(Values[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return Result;
