@@ -16,7 +16,7 @@ static float* Compact(const float* in, int width, const std::vector<unsigned int
 }
 
 /// Simplifies the triangles to about WantedTriangleCount, then keeps only the vertices still used,
-/// with their normals, tangents and UVs. Arrays come back malloc'd: Vector3 as 3 floats, Vector2 as
+/// with their normals, tangents and UVs. Arrays come back malloc'd (the caller frees them): Vector3 as 3 floats, Vector2 as
 /// 2 floats, triangles as int indices. The binormals are not needed by the simplifier.
 extern "C" int SimplifyMesh(const float* InVertices, const float* InNormals, const float* InTangents, const float* InBinormals, int InNumVertices,
 	const int* InTriangles, int InNumTriangles, const float* InUVCoordinates,

@@ -68,11 +68,11 @@ namespace UniLOD
                 Binormals[i * 3 + 2] = Binormal.z;
             }
 
-            IntPtr OutVertices = Marshal.AllocCoTaskMem(0);
-            IntPtr OutNormals = Marshal.AllocCoTaskMem(0);
-            IntPtr OutTangents = Marshal.AllocCoTaskMem(0);
-            IntPtr OutTriangles = Marshal.AllocCoTaskMem(0);
-            IntPtr OutUVCoordinates = Marshal.AllocCoTaskMem(0);
+            IntPtr OutVertices = IntPtr.Zero;
+            IntPtr OutNormals = IntPtr.Zero;
+            IntPtr OutTangents = IntPtr.Zero;
+            IntPtr OutTriangles = IntPtr.Zero;
+            IntPtr OutUVCoordinates = IntPtr.Zero;
             int OutNumVertices = 0;
             int OutNumTriangles = 0;
 
@@ -122,6 +122,13 @@ namespace UniLOD
                                                   
             int[] PointOutTriangles = new int[OutNumTriangles * 3];
             Marshal.Copy(OutTriangles, PointOutTriangles, 0, 3 * OutNumTriangles);
+
+            // The library's output buffers are released once copied.
+            Marshal.FreeCoTaskMem(OutVertices);
+            Marshal.FreeCoTaskMem(OutNormals);
+            Marshal.FreeCoTaskMem(OutTangents);
+            Marshal.FreeCoTaskMem(OutTriangles);
+            Marshal.FreeCoTaskMem(OutUVCoordinates);
 
             // Vertices go in before triangles, because Unity checks triangle indices against the
             // current vertex count when they are assigned.
