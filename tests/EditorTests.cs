@@ -78,6 +78,8 @@ public class EditorTests : ProjectTest
 			Choose("Change folder", n, Application.dataPath + "/Meshes");
 			Assert.StartsWith("Dialog: Warning: Folder you have selected is not located within the Resources folder.", Dialogs().Last());
 			Assert.Equal(before, folders[n]());
+			Choose("Change folder", n, Application.dataPath + "/Meshes");
+			Assert.Equal("Assets/Meshes", folders[n]());
 			Choose("Change folder", n, Application.dataPath + "/Resources/rocks/Kept" + n);
 			Assert.Equal("Assets/Resources/rocks/Kept" + n, folders[n]());
 			EditorStandIn.Frame();
@@ -96,6 +98,11 @@ public class EditorTests : ProjectTest
 		EditorStandIn.Frame();
 		Assert.True(LODOptionsInternal.ResourceFolderCheck("Assets/Models/rock.asset"));
 		Assert.Equal(asked + 1, Dialogs().Length);
+
+		Choose("Change", 0, Application.dataPath + "/Data");
+		typeof(LODOptionsInternal).GetField("resourcesFolder", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, "");
+		Assert.Equal("Assets/Data", LODOptionsInternal.ResourcesFolder);
+		Choose("Change", 0, Application.dataPath + "/Resources");
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ namespace UniLOD
         private static string resourcesFolder = "";
         /// <summary>
         /// Sub-folders are stored relative to ResourcesFolder and joined with "/" by the matching
-        /// properties.
+        /// properties; a folder outside it is stored as its "Assets/" path.
         /// </summary>
         private static string lODMeshFolder = "Static LOD/Meshes";
         private static string lODPrefabFolder = "Static LOD/Prefabs";
@@ -31,12 +31,11 @@ namespace UniLOD
         {
             get
             {
-                // The search runs only while the value is empty. The constructor never reads the
-                // stored resources key, so each session starts with a search rather than the saved
-                // value.
+                // While the value is empty, a folder saved in an earlier session is taken, else
+                // the project is searched.
                 if (resourcesFolder == "")
                 {
-                    resourcesFolder = FindOrCreateResourceFolder();
+                    resourcesFolder = EditorPrefs.HasKey("LANVOTRA_LODOptions_ResourcesFolder") ? EditorPrefs.GetString("LANVOTRA_LODOptions_ResourcesFolder") : FindOrCreateResourceFolder();
                     EditorPrefs.SetString("LANVOTRA_LODOptions_ResourcesFolder", resourcesFolder);
                 }
 
@@ -50,18 +49,18 @@ namespace UniLOD
             {
                 // Example: ResourcesFolder "Assets/Resources" gives "Assets/Resources/Static
                 // LOD/Meshes".
-                return ResourcesFolder + "/" + lODMeshFolder;
+                return UnderResourcesFolder(lODMeshFolder);
             }            
         }
 
         public static string LODPrefabFolder
         {
-            get { return ResourcesFolder + "/" + lODPrefabFolder; }
+            get { return UnderResourcesFolder(lODPrefabFolder); }
         }
 
         public static string LODMaterialFolder
         {
-            get { return ResourcesFolder + "/" + lODMaterialFolder; }
+            get { return UnderResourcesFolder(lODMaterialFolder); }
         }
 
         public static string SceneFolder
@@ -347,11 +346,11 @@ namespace UniLOD
         }
         
         /// <summary>
-        /// Plain prefix test, so a sibling folder whose name starts with "Assets" also passes.
+        /// The Assets folder itself or a folder below it.
         /// </summary>
         public static bool IsInAssetsFolder (string Folder)
         {
-            if (Folder.StartsWith(Application.dataPath))
+            if (Folder == Application.dataPath || Folder.StartsWith(Application.dataPath + "/"))
             {
                 return true;
             }
@@ -369,8 +368,8 @@ namespace UniLOD
         }
 
         /// <summary>
-        /// A folder inside ResourcesFolder gives its path below it; any other folder keeps the
-        /// leading characters of ResourcesFolder trimmed.
+        /// A folder inside ResourcesFolder gives its path below it; any other folder keeps its
+        /// project path.
         /// </summary>
         private static string RelativeToResourcesFolder(string Folder)
         {
@@ -378,7 +377,15 @@ namespace UniLOD
             {
                 return Folder.Substring(ResourcesFolder.Length + 1);
             }
-            return Folder.TrimStart(ResourcesFolder.ToCharArray());
+            return Folder;
+        }
+
+        /// <summary>
+        /// The project path of a stored folder: one kept as an "Assets/" path is used as it is.
+        /// </summary>
+        private static string UnderResourcesFolder(string Folder)
+        {
+            return Folder.StartsWith("Assets/") ? Folder : ResourcesFolder + "/" + Folder;
         }
 
         public static bool IsInResurceFolderAbsolute(string Folder)
