@@ -297,6 +297,41 @@ public class EditorTests : ProjectTest
 		StandIn.Click("High");
 		EditorStandIn.Frame();
 		Assert.Same(b.GetLODMeshAsset(0), b.MeshFilter.sharedMesh);
+
+		StandIn.Click("Low");
+		EditorStandIn.Frame();
+		StandIn.Playing = true;
+		Make("played");
+		EditorStandIn.Frame();
+		StandIn.Playing = false;
+		Make("reloaded");
+		EditorStandIn.Frame();
+		LODModelInternal c = LODTests.Model("c", Vector3.zero, LODModelInternal.LODType.ChangeLOD);
+		EditorStandIn.Frame();
+		Assert.Same(c.GetLODMeshAsset(2), c.MeshFilter.sharedMesh);
+	}
+
+	[Fact]
+	public void ADuplicateGroupSharesTheAtlasWhichOutlivesIt()
+	{
+		LODModelInternal[] first = Grouped();
+		LODGroupingInternal[] ours = Groups();
+		LODModelInternal c = LODTests.Model("c", new Vector3(0f, 0f, 10f), LODModelInternal.LODType.ChangeLOD), d = LODTests.Model("d", new Vector3(4f, 0f, 10f), LODModelInternal.LODType.ChangeLOD);
+		c.ParentAssetPath = first[0].ParentAssetPath;
+		d.ParentAssetPath = first[1].ParentAssetPath;
+		EditorStandIn.Frame();
+		Selection.transforms = new[] { d.transform, c.transform };
+		StandIn.Click("Group selected");
+		EditorStandIn.Frame();
+		LODGroupingInternal[] twins = Groups().Except(ours).ToArray();
+		Assert.Same(ours[0].GetMaterial().mainTexture, twins[0].GetMaterial().mainTexture);
+		Assert.Equal(new Vector3(-2f, 0f, 0f), twins[0].GetMesh().vertices[0]);
+
+		Object.DestroyImmediate(twins[1].gameObject);
+		StandIn.Click("Update unregistered changes");
+		EditorStandIn.Frame();
+		Assert.False(twins[0]);
+		Assert.True(File.Exists("Assets/Resources/Scenes/" + Scene + "/Assets/" + ours[0].GetUniqueName() + "_Main.png"));
 	}
 
 	[Fact]
@@ -392,6 +427,12 @@ public class EditorTests : ProjectTest
 		Assert.Equal("", Shown());
 		Assert.True(meshes[0] && high && texture);
 		Assert.Same(texture, high.mainTexture);
+
+		StandIn.Playing = false;
+		EditorStandIn.PanelPath = Project + "/Builds/level.xml";
+		StandIn.Click("Save as AssetBundles");
+		EditorStandIn.Frame();
+		Assert.True(File.Exists(Project + "/Builds/level.txt"));
 	}
 
 	[Fact]
@@ -399,6 +440,7 @@ public class EditorTests : ProjectTest
 	{
 		CommaDecimals();
 		LODModelInternal model = LODTests.Model("a", new Vector3(0.5f, 0f, 0f), LODModelInternal.LODType.ChangeLOD);
+		model.GetLODMeshAsset(1).tangents = new Vector4[0];
 		model.ParentAssetPath = "Assets/a.prefab";
 		LODGroupingInternal group = (LODGroupingInternal)Make("LOD_Group_High", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent("LODGrouping");
 		group.Init(0, 0, LODModelInternal.LODType.ChangeLOD, "Diffuse", 0, 64, 64);

@@ -584,9 +584,13 @@ namespace UniLOD
 				RemoveFromGroup(LOD, Models[i], true);
 			}
 
-			DeleteGroupAssets(Group);
-			Groups[Group.LOD].Remove(Group);
-			Group.Destroy();
+			// Removing the last model deletes the group already; its assets are not deleted twice,
+			// the second time without it counting as a user of a shared texture.
+			if (Groups[Group.LOD].Contains(Group)) {
+				DeleteGroupAssets(Group);
+				Groups[Group.LOD].Remove(Group);
+				Group.Destroy();
+			}
 
 			//if only one group contains all the models in the group I destroyed, we should be able to break the parent group apart too.
 			//I have this check because I dont want to break up the parent group if it has stuff besides what this group has.
@@ -763,9 +767,10 @@ namespace UniLOD
 				WasPlayingCounter = 1;
 				return;
 			}
-			// Once the counter is set, refreshes keep returning until it reaches 2 or is reset.
-			// Nothing shown here raises it beyond 1.
+			// Once the counter is set, the first refresh after play mode (the scene reload) is
+			// skipped and raises it to 2; the next one syncs again.
 			if (WasPlayingCounter != 0 && WasPlayingCounter < 2) {
+				WasPlayingCounter++;
 				return;
 			}
 			WasPlayingCounter = 0;
@@ -1017,7 +1022,7 @@ namespace UniLOD
 					FileInfo FileInfoObject = new FileInfo(SavePath);
 					string DirectoryPath = FileInfoObject.DirectoryName.Replace("\\","/");
 					string PathRelativeToUnityProject = DirectoryPath.StartsWith(Application.dataPath) ? DirectoryPath.Substring(Application.dataPath.Length).TrimStart('/') : DirectoryPath;
-					string SavedPathRelativeToProjectFolder = "Assets/" + PathRelativeToUnityProject;
+					string SavedPathRelativeToProjectFolder = DirectoryPath.StartsWith(Application.dataPath) ? "Assets/" + PathRelativeToUnityProject : DirectoryPath;
 
 					string Filename = Path.GetFileNameWithoutExtension(FileInfoObject.Name);
 					EditorPrefs.SetString("LANVOTRA_LODEditor_AssetBundleLastName", Filename);
@@ -2125,11 +2130,11 @@ namespace UniLOD
 
 								Vector3[] NewMeshVertices = new Vector3[OriginalLODMeshAsset.vertexCount];
 								Array.Copy(OriginalLODMeshAsset.vertices, NewMeshVertices, NewMeshVertices.Length);
-								Vector2[] NewMeshUVs = new Vector2[OriginalLODMeshAsset.vertexCount];
+								Vector2[] NewMeshUVs = new Vector2[OriginalLODMeshAsset.uv.Length];
 								Array.Copy(OriginalLODMeshAsset.uv, NewMeshUVs, NewMeshUVs.Length);
-								Vector3[] NewMeshNormals = new Vector3[OriginalLODMeshAsset.vertexCount];
+								Vector3[] NewMeshNormals = new Vector3[OriginalLODMeshAsset.normals.Length];
 								Array.Copy(OriginalLODMeshAsset.normals, NewMeshNormals, NewMeshNormals.Length);
-								Vector4[] NewMeshTangents = new Vector4[OriginalLODMeshAsset.vertexCount];
+								Vector4[] NewMeshTangents = new Vector4[OriginalLODMeshAsset.tangents.Length];
 								Array.Copy(OriginalLODMeshAsset.tangents, NewMeshTangents, NewMeshTangents.Length);
 								int[] NewMeshTriangles = new int[OriginalLODMeshAsset.triangles.Length];
 								Array.Copy(OriginalLODMeshAsset.triangles, NewMeshTriangles, NewMeshTriangles.Length);
