@@ -124,7 +124,7 @@ namespace UniLOD
                         {
                             MeshFilter mesh = (MeshFilter)tempObjects[i];
                             Mesh _mesh = mesh.sharedMesh;
-                            if (MeshToSimplify == null)
+                            if (MeshToSimplify == null && _mesh != null)
                             {
                                 MeshToSimplify = _mesh;
                                 MeshToSimplifyTriCount = MeshToSimplify.triangles.Length / 3;
