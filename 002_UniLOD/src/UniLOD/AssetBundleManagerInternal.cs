@@ -11,7 +11,7 @@ namespace UniLOD {
 		/// </summary>
 		private Dictionary<KeyValuePair<string, Type>, List<DR>> ClonedObjects = new Dictionary<KeyValuePair<string, Type>, List<DR>>();
 		/// <summary>
-		/// A null value means the asset is registered but still loading.
+		/// A null value means the asset is registered but still loading, or could not be loaded.
 		/// </summary>
 		private Dictionary<KeyValuePair<string, Type>, UnityEngine.Object> OriginalObjects = new Dictionary<KeyValuePair<string, Type>, UnityEngine.Object>();
 		private Dictionary<KeyValuePair<string, Type>, TextureDR[]> MaterialOriginalTextures = new Dictionary<KeyValuePair<string, Type>, TextureDR[]>();
