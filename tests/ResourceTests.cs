@@ -100,7 +100,8 @@ public class ResourceTests : ProjectTest
 
 		Make("AssetBundleManager").AddComponent("AssetBundleManager");
 		ResourceManager.StartLoadCounter();
-		MeshDR a = new MeshDR(), b = new MeshDR(), notInBundle = new MeshDR(), noBundle = new MeshDR();
+		MeshDR a = new MeshDR(), b = new MeshDR(), noBundle = new MeshDR();
+		GameObjectDR notInBundle = new GameObjectDR();
 		MaterialDR m = new MaterialDR();
 		ResourceManager.LoadAssetBundleResource(url + "rock_Mesh.unity3d", "nosuchmesh", notInBundle);
 		File.WriteAllText(Path.Combine(Project, "bundles", "junk_Mesh.unity3d"), "not a bundle");
@@ -111,7 +112,7 @@ public class ResourceTests : ProjectTest
 		Assert.Equal(0f, ResourceManager.GetLoadProgress());
 		Frames(9);
 		Assert.True(a.Loaded && b.Loaded && m.Loaded);
-		Assert.Null(notInBundle.Source ?? noBundle.Source);
+		Assert.False(notInBundle.Loaded || noBundle.Loaded);
 		Assert.Same(a.Source, b.Source);
 		Assert.Equal(4, a.Source.vertexCount);
 		Assert.Equal(1f, ResourceManager.GetLoadProgress());

@@ -157,7 +157,10 @@ namespace UniLOD {
 		private void FinalizeLoading(UnityEngine.Object LoadedData, KeyValuePair<string, Type> Key, DR DR) {
 			OriginalObjects[Key] = LoadedData;
 			
-			DR.SetSrc(LoadedData);
+			// A reference to an asset that could not be loaded stays unloaded.
+			if (LoadedData != null) {
+				DR.SetSrc(LoadedData);
+			}
 			
 			//If this resource is a material, store an instance of each non-null texture set on this material
 			if (LoadedData != null && LoadedData.GetType() == typeof(Material)) {
