@@ -51,13 +51,12 @@ public class Activabalas : MonoBehaviour
 		{
 			// Cleared every frame, so it stays true only on frames where Shoot spawned a bullet.
 			Activabalas.disparando = false;
-			int num = (int)Time.time;
+			int seconds = (int)Time.time;
 			// Fires on every frame within odd whole seconds. For example, Time.time 3.4 gives 3
 			// and fires, while 4.2 gives 4 and does not.
-			int num2 = num % 2;
-			if (num2 != 0)
+			if (seconds % 2 != 0)
 			{
-				this.Shoot(num);
+				this.Shoot(seconds);
 			}
 		}
 		else
@@ -72,7 +71,7 @@ public class Activabalas : MonoBehaviour
 		if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(seconds, this.savedTime))
 		{
 			Activabalas.disparando = true;
-			object obj = UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
+			UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
 		}
 	}
 

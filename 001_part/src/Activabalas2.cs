@@ -31,15 +31,14 @@ public class Activabalas2 : MonoBehaviour
 
 	public void Update()
 	{
-		Activabalas2 activabalas = this;
-		float num = Vector3.Distance(this.Enemy.transform.position, this.puntodisparo2.transform.position);
+		float distance = Vector3.Distance(this.Enemy.transform.position, this.puntodisparo2.transform.position);
 		// Leaving range (distance at or above nDistMax) clears the latch and rearms it.
-		if (!(num < this.nDistMax) && !this.isActive)
+		if (!(distance < this.nDistMax) && !this.isActive)
 		{
 			this.disparar = false;
 			this.isActive = true;
 		}
-		else if (num <= this.nDistMax && this.isActive)
+		else if (distance <= this.nDistMax && this.isActive)
 		{
 			// Entering range latches firing until the enemy leaves again.
 			this.disparar = true;
@@ -47,13 +46,12 @@ public class Activabalas2 : MonoBehaviour
 		}
 		if (this.disparar)
 		{
-			int num2 = (int)Time.time;
+			int seconds = (int)Time.time;
 			// A bullet spawns on every frame during odd whole seconds, e.g. 5.0 to 5.99, and none
 			// during even ones.
-			int num3 = num2 % 2;
-			if (num3 != 0)
+			if (seconds % 2 != 0)
 			{
-				activabalas.Shoot(num2);
+				this.Shoot(seconds);
 			}
 		}
 	}
@@ -62,7 +60,7 @@ public class Activabalas2 : MonoBehaviour
 	{
 		if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(seconds, this.savedTime))
 		{
-			object obj = UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
+			UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
 		}
 	}
 

@@ -50,7 +50,7 @@ public class Activabalaspeon : MonoBehaviour
 		{
 			Activabalaspeon.disparando = false;
 			// One bullet per frame while latched, so the fire rate follows the frame rate.
-			object obj = UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
+			UnityEngine.Object.Instantiate(this.bullitPrefab, this.nave.transform.position, base.transform.rotation);
 		}
 		else
 		{

@@ -33,12 +33,9 @@ public class BidimensionalControlin3D : MonoBehaviour
 	public virtual void Start()
 	{
 		// Starts facing startangle, which is 90 by default.
-		int num = startangle;
 		Vector3 eulerAngles = base.transform.eulerAngles;
-		float y;
-		eulerAngles.y = (y = num);
-		Vector3 eulerAngles3;
-		base.transform.eulerAngles = (eulerAngles3 = eulerAngles);
+		eulerAngles.y = startangle;
+		base.transform.eulerAngles = eulerAngles;
 	}
 
 	public virtual void FixedUpdate()
@@ -50,32 +47,26 @@ public class BidimensionalControlin3D : MonoBehaviour
 			// Within 5 degrees of the target facing it snaps exactly; otherwise it turns 360
 			// degrees per second. At a 0.02 s step that is 7.2 degrees, under the 10-degree
 			// window, so the turn cannot skip past it.
-			if ((((double)Input.GetAxis("Horizontal")) > 0.0) && (((double)base.transform.eulerAngles.y) > 85.0) && (((double)base.transform.eulerAngles.y) < 95.0))
+			if (Input.GetAxis("Horizontal") > 0f && base.transform.eulerAngles.y > 85f && base.transform.eulerAngles.y < 95f)
 			{
-				int num = 90;
 				Vector3 eulerAngles = base.transform.eulerAngles;
-				float y;
-				eulerAngles.y = (y = num);
-				Vector3 eulerAngles2;
-				base.transform.eulerAngles = (eulerAngles2 = eulerAngles);
+				eulerAngles.y = 90;
+				base.transform.eulerAngles = eulerAngles;
 				moveDirection *= speed;
 			}
-			else if ((((double)Input.GetAxis("Horizontal")) > 0.0) && ((((double)base.transform.eulerAngles.y) <= 85.0) || (((double)base.transform.eulerAngles.y) >= 95.0)))
+			else if (Input.GetAxis("Horizontal") > 0f && (base.transform.eulerAngles.y <= 85f || base.transform.eulerAngles.y >= 95f))
 			{
 				base.transform.RotateAround(base.transform.position, Vector3.up, -360f * Time.deltaTime);
 				moveDirection *= speed;
 			}
-			if ((((double)Input.GetAxis("Horizontal")) < 0.0) && (((double)base.transform.eulerAngles.y) > 265.0) && (((double)base.transform.eulerAngles.y) < 275.0))
+			if (Input.GetAxis("Horizontal") < 0f && base.transform.eulerAngles.y > 265f && base.transform.eulerAngles.y < 275f)
 			{
-				int num3 = 270;
-				Vector3 eulerAngles3 = base.transform.eulerAngles;
-				float y3;
-				eulerAngles3.y = (y3 = num3);
-				Vector3 eulerAngles4;
-				base.transform.eulerAngles = (eulerAngles4 = eulerAngles3);
+				Vector3 eulerAngles = base.transform.eulerAngles;
+				eulerAngles.y = 270;
+				base.transform.eulerAngles = eulerAngles;
 				moveDirection *= speed;
 			}
-			else if ((((double)Input.GetAxis("Horizontal")) < 0.0) && ((((double)base.transform.eulerAngles.y) <= 265.0) || (((double)base.transform.eulerAngles.y) >= 275.0)))
+			else if (Input.GetAxis("Horizontal") < 0f && (base.transform.eulerAngles.y <= 265f || base.transform.eulerAngles.y >= 275f))
 			{
 				base.transform.RotateAround(base.transform.position, Vector3.up, 360f * Time.deltaTime);
 				moveDirection *= speed;
@@ -84,33 +75,27 @@ public class BidimensionalControlin3D : MonoBehaviour
 			{
 				// A jump snaps the facing at once to the pressed direction.
 				moveDirection.y = jumpSpeed;
-				if (((double)Input.GetAxis("Horizontal")) > 0.0)
+				if (Input.GetAxis("Horizontal") > 0f)
 				{
-					int num4 = 90;
-					Vector3 eulerAngles5 = base.transform.eulerAngles;
-					float y5;
-					eulerAngles5.y = (y5 = num4);
-					Vector3 eulerAngles6;
-					base.transform.eulerAngles = (eulerAngles6 = eulerAngles5);
+					Vector3 eulerAngles = base.transform.eulerAngles;
+					eulerAngles.y = 90;
+					base.transform.eulerAngles = eulerAngles;
 				}
-				else if (((double)Input.GetAxis("Horizontal")) < 0.0)
+				else if (Input.GetAxis("Horizontal") < 0f)
 				{
-					int num5 = 270;
-					Vector3 eulerAngles7 = base.transform.eulerAngles;
-					float y7;
-					eulerAngles7.y = (y7 = num5);
-					Vector3 eulerAngles8;
-					base.transform.eulerAngles = (eulerAngles8 = eulerAngles7);
+					Vector3 eulerAngles = base.transform.eulerAngles;
+					eulerAngles.y = 270;
+					base.transform.eulerAngles = eulerAngles;
 				}
 			}
 		}
 		// Gravity applies even on the ground. That small downward push keeps the controller
 		// touching the ground, so the Below flag and grounded stay set.
 		moveDirection.y = moveDirection.y - gravity * Time.deltaTime;
-		CharacterController component = (CharacterController)GetComponent(typeof(CharacterController));
-		CollisionFlags val = component.Move(moveDirection * Time.deltaTime);
+		CharacterController controller = (CharacterController)GetComponent(typeof(CharacterController));
+		CollisionFlags flags = controller.Move(moveDirection * Time.deltaTime);
 		// Comes from this step's Move and is used on the next step.
-		grounded = (val & CollisionFlags.Below) != 0;
+		grounded = (flags & CollisionFlags.Below) != 0;
 	}
 
 	public virtual void Main()

@@ -30,12 +30,9 @@ public class CameraMovement : MonoBehaviour
 	public virtual void Start()
 	{
 		// Pitches the camera 20 degrees down.
-		int num = 20;
 		Vector3 eulerAngles = base.transform.eulerAngles;
-		float x;
-		eulerAngles.x = (x = num);
-		Vector3 eulerAngles3;
-		base.transform.eulerAngles = (eulerAngles3 = eulerAngles);
+		eulerAngles.x = 20;
+		base.transform.eulerAngles = eulerAngles;
 	}
 
 	public virtual void Update()
@@ -49,27 +46,23 @@ public class CameraMovement : MonoBehaviour
 			// Movement uses the camera's local axes, and Vertical moves up and forward together.
 			base.transform.localPosition += base.transform.localRotation * new Vector3(0f, Input.GetAxis("Vertical") * Time.deltaTime * cameraspeedmovement, Input.GetAxis("Vertical") * Time.deltaTime * cameraspeedmovement);
 		}
-		if (((double)Input.GetAxis("Mouse ScrollWheel")) > 0.0 && !(ScrollCount < ScrollWheelminPush) && ScrollCount < ScrollWheellimit)
+		if (Input.GetAxis("Mouse ScrollWheel") > 0f && !(ScrollCount < ScrollWheelminPush) && ScrollCount < ScrollWheellimit)
 		{
 			// Each wheel step shifts height by cameraspeedmovement times the wheel value. With the
 			// default speed of 6, a value of 0.1 gives 0.6 units. Every step counts as one,
 			// whatever its size.
-			float num = base.camera.transform.position.y + cameraspeedmovement * Input.GetAxis("Mouse ScrollWheel");
+			float height = base.camera.transform.position.y + cameraspeedmovement * Input.GetAxis("Mouse ScrollWheel");
 			Vector3 position = base.camera.transform.position;
-			float y;
-			position.y = (y = num);
-			Vector3 position3;
-			base.camera.transform.position = (position3 = position);
+			position.y = height;
+			base.camera.transform.position = position;
 			ScrollCount = checked(ScrollCount + 1);
 		}
-		if (((double)Input.GetAxis("Mouse ScrollWheel")) < 0.0 && ScrollCount > ScrollWheelminPush && !(ScrollCount > ScrollWheellimit))
+		if (Input.GetAxis("Mouse ScrollWheel") < 0f && ScrollCount > ScrollWheelminPush && !(ScrollCount > ScrollWheellimit))
 		{
-			float num2 = base.camera.transform.position.y + cameraspeedmovement * Input.GetAxis("Mouse ScrollWheel");
-			Vector3 position4 = base.camera.transform.position;
-			float y3;
-			position4.y = (y3 = num2);
-			Vector3 position5;
-			base.camera.transform.position = (position5 = position4);
+			float height = base.camera.transform.position.y + cameraspeedmovement * Input.GetAxis("Mouse ScrollWheel");
+			Vector3 position = base.camera.transform.position;
+			position.y = height;
+			base.camera.transform.position = position;
 			ScrollCount = checked(ScrollCount - 1);
 		}
 		if (Input.GetKey(KeyCode.Q))

@@ -44,7 +44,7 @@ public class ClickandGo2 : MonoBehaviour
 	{
 		// Contacts below -0.3 in y, such as the ground, don't stop the walk. Others with z below 1
 		// do.
-		if (!(col.moveDirection.y < (double)(0.3f * -1f)) && col.moveDirection.z < 1f)
+		if (!(col.moveDirection.y < 0.3f * -1f) && col.moveDirection.z < 1f)
 		{
 			ismoving = false;
 		}

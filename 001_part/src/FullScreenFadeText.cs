@@ -17,30 +17,18 @@ public class FullScreenFadeText : MonoBehaviour
 	{
 		// The inset spans the screen, centred on the object. At 1024×768 it is (-512, -384, 1024,
 		// 768).
-		float num = (float)Screen.width * -1f * 0.5f;
 		Rect pixelInset = guiTexture.pixelInset;
-		float x;
-		pixelInset.x = (x = num);
-		Rect pixelInset3;
-		guiTexture.pixelInset = (pixelInset3 = pixelInset);
-		float num2 = (float)Screen.height * -1f * 0.5f;
-		Rect pixelInset4 = guiTexture.pixelInset;
-		float y;
-		pixelInset4.y = (y = num2);
-		Rect pixelInset6;
-		guiTexture.pixelInset = (pixelInset6 = pixelInset4);
-		int width = Screen.width;
-		Rect pixelInset7 = guiTexture.pixelInset;
-		float width2;
-		pixelInset7.width = (width2 = width);
-		Rect pixelInset9;
-		guiTexture.pixelInset = (pixelInset9 = pixelInset7);
-		int height = Screen.height;
-		Rect pixelInset10 = guiTexture.pixelInset;
-		float height2;
-		pixelInset10.height = (height2 = height);
-		Rect pixelInset12;
-		guiTexture.pixelInset = (pixelInset12 = pixelInset10);
+		pixelInset.x = Screen.width * -1f * 0.5f;
+		guiTexture.pixelInset = pixelInset;
+		pixelInset = guiTexture.pixelInset;
+		pixelInset.y = Screen.height * -1f * 0.5f;
+		guiTexture.pixelInset = pixelInset;
+		pixelInset = guiTexture.pixelInset;
+		pixelInset.width = Screen.width;
+		guiTexture.pixelInset = pixelInset;
+		pixelInset = guiTexture.pixelInset;
+		pixelInset.height = Screen.height;
+		guiTexture.pixelInset = pixelInset;
 		// A timeScale of 0 would freeze the deltaTime-driven blink.
 		Time.timeScale = 1f;
 	}

@@ -24,9 +24,8 @@ public class GameOverHandler : MonoBehaviour
 
 	public void Start()
 	{
-		GameOverHandler self_ = this;
 		// Runs once when the game-over object starts.
-		this.StartCoroutine_Auto(self_.Gameover());
+		this.StartCoroutine_Auto(this.Gameover());
 	}
 
 	public System.Collections.IEnumerator Gameover()
@@ -51,7 +50,7 @@ public class GameOverHandler : MonoBehaviour
 			GUI.skin = this.skin;
 		}
 		// A 300x70 button, centred horizontally, 200 px above the bottom.
-		if (this.ismen && GUI.Button(new Rect((float)(Screen.width / 2 - 150), (float)(Screen.height - 200), (float)300, (float)70), "Continue"))
+		if (this.ismen && GUI.Button(new Rect(Screen.width / 2 - 150, Screen.height - 200, 300, 70), "Continue"))
 		{
 			this.ismen = false;
 			// Loads scene build index 5. The lines below still run in this frame.
@@ -67,37 +66,33 @@ public class GameOverHandler : MonoBehaviour
 	/// </summary>
 	public void AddScore(string name, int score)
 	{
-		int num = default(int);
-		string text = null;
-		int num2 = default(int);
-		string text2 = null;
-		num = score;
-		text = name;
+		int carriedScore = score;
+		string carriedName = name;
 		for (int i = 0; i < 10; i++)
 		{
 			if (PlayerPrefs.HasKey(RuntimeServices.op_Addition(i, "HScore")))
 			{
 				// Strict comparison: a tie keeps the older entry above the new one.
-				if (PlayerPrefs.GetInt(RuntimeServices.op_Addition(i, "HScore")) < num)
+				if (PlayerPrefs.GetInt(RuntimeServices.op_Addition(i, "HScore")) < carriedScore)
 				{
-					num2 = PlayerPrefs.GetInt(RuntimeServices.op_Addition(i, "HScore"));
-					text2 = PlayerPrefs.GetString(RuntimeServices.op_Addition(i, "HScoreName"));
-					PlayerPrefs.SetInt(RuntimeServices.op_Addition(i, "HScore"), num);
-					PlayerPrefs.SetString(RuntimeServices.op_Addition(i, "HScoreName"), text);
+					int storedScore = PlayerPrefs.GetInt(RuntimeServices.op_Addition(i, "HScore"));
+					string storedName = PlayerPrefs.GetString(RuntimeServices.op_Addition(i, "HScoreName"));
+					PlayerPrefs.SetInt(RuntimeServices.op_Addition(i, "HScore"), carriedScore);
+					PlayerPrefs.SetString(RuntimeServices.op_Addition(i, "HScoreName"), carriedName);
 					// The displaced entry carries down. With 100 and 50 stored, adding 70 gives
 					// 100, 70, 50.
-					num = num2;
-					text = text2;
+					carriedScore = storedScore;
+					carriedName = storedName;
 				}
 			}
 			else
 			{
 				// After an empty slot is filled, the carry becomes 0 with an empty name, so every
 				// later empty slot gets 0.
-				PlayerPrefs.SetInt(RuntimeServices.op_Addition(i, "HScore"), num);
-				PlayerPrefs.SetString(RuntimeServices.op_Addition(i, "HScoreName"), text);
-				num = 0;
-				text = string.Empty;
+				PlayerPrefs.SetInt(RuntimeServices.op_Addition(i, "HScore"), carriedScore);
+				PlayerPrefs.SetString(RuntimeServices.op_Addition(i, "HScoreName"), carriedName);
+				carriedScore = 0;
+				carriedName = string.Empty;
 			}
 		}
 	}

@@ -26,9 +26,9 @@ public class JetFlame : MonoBehaviour
 			base.particleEmitter.emit = true;
 			// The light pulses between 0 and 8 once every duration seconds. soundrate spaces the
 			// one-shots at least 0.02 s apart.
-			float num = Time.time / duration * 2f * 3.1415927f;
-			float num2 = Mathf.Cos(num) * 0.5f + 0.5f;
-			base.light.intensity = num2 * 8f;
+			float phase = Time.time / duration * 2f * Mathf.PI;
+			float pulse = Mathf.Cos(phase) * 0.5f + 0.5f;
+			base.light.intensity = pulse * 8f;
 			if (Time.time > nextsound)
 			{
 				base.audio.PlayOneShot(jetsound);

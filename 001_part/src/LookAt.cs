@@ -17,10 +17,10 @@ public class LookAt : MonoBehaviour
 		// No target means no rotation.
 		if (this.target)
 		{
-			Quaternion b = Quaternion.LookRotation(this.target.position - base.transform.position);
+			Quaternion targetRotation = Quaternion.LookRotation(this.target.position - base.transform.position);
 			// Eases toward the target. At 60 fps t is about 0.17 per frame, and Slerp clamps t at
 			// 1.
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, b, Time.deltaTime * (float)this.damp);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, targetRotation, Time.deltaTime * this.damp);
 		}
 	}
 

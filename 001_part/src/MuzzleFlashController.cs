@@ -15,8 +15,7 @@ public class MuzzleFlashController : MonoBehaviour
 
 	public void Update()
 	{
-		bool flag = true;
-		if (Activabalas.disparando == flag)
+		if (Activabalas.disparando)
 		{
 			this.fogonazop.gameObject.active = true;
 			// Spins 1200 degrees per second around local z, about 20 degrees per frame at 60 fps.

@@ -16,10 +16,9 @@ public class PlayerShipController : MonoBehaviour
 		// Only a positive start x is snapped to 0; negative x stays.
 		if (transform.position.x > 0)
 		{
-			int z = 0;
-			Vector3 y = transform.position;
-			y.x = z;
-			transform.position = y;
+			Vector3 position = transform.position;
+			position.x = 0;
+			transform.position = position;
 		}
 	}
 
@@ -28,9 +27,9 @@ public class PlayerShipController : MonoBehaviour
 		Screen.showCursor = false;
 		// Mouse X moves along local z, inverted. Speed 10, axis 0.5, deltaTime 0.02 gives 0.1, so
 		// z moves -0.1.
-		float num = (float)(horizontalSpeed * Input.GetAxis("Mouse X")) * Time.deltaTime;
-		float num2 = (float)verticalSpeed * Input.GetAxis("Mouse Y") * Time.deltaTime;
-		transform.Translate(num2, 0, num * -1);
+		float horizontal = horizontalSpeed * Input.GetAxis("Mouse X") * Time.deltaTime;
+		float vertical = verticalSpeed * Input.GetAxis("Mouse Y") * Time.deltaTime;
+		transform.Translate(vertical, 0, horizontal * -1);
 		// At or beyond ±1.7 on x the ship tilts 10 degrees per second back toward the centre side.
 		if (!(transform.position.x < 1.7f))
 		{
@@ -42,9 +41,8 @@ public class PlayerShipController : MonoBehaviour
 		}
 		if (!(transform.position.x > 1.7f))
 		{
-			int x = 440;
 			Quaternion rotation = transform.rotation;
-			rotation.y = x;
+			rotation.y = 440;
 			transform.rotation = rotation;
 			transform.Rotate(0, 0, 0);
 		}

@@ -70,7 +70,6 @@ public class Sangretorreta24 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta24 self = this;
 		// Effects are only switched on here, so they stay on once a threshold is crossed.
 		if (!(liveturret > 50))
 		{
@@ -89,7 +88,7 @@ public class Sangretorreta24 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -100,7 +99,7 @@ public class Sangretorreta24 : MonoBehaviour
 	{
 		internal Sangretorreta24 turret;
 
-		public ExplosionSequenceOne(Sangretorreta24 self_) => turret = self_;
+		public ExplosionSequenceOne(Sangretorreta24 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceOneEnumerator(turret);
 
@@ -109,7 +108,7 @@ public class Sangretorreta24 : MonoBehaviour
 		{
 			internal Sangretorreta24 turret;
 
-			public ExplosionSequenceOneEnumerator(Sangretorreta24 self_) => turret = self_;
+			public ExplosionSequenceOneEnumerator(Sangretorreta24 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

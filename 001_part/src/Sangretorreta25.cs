@@ -64,7 +64,6 @@ public class Sangretorreta25 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta25 self = this;
 		// Lower health passes more thresholds: electricity at 50, sparks and black smoke at 30,
 		// light smoke at 20.
 		if (!(liveturret > 50))
@@ -84,7 +83,7 @@ public class Sangretorreta25 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -95,7 +94,7 @@ public class Sangretorreta25 : MonoBehaviour
 	{
 		internal Sangretorreta25 turret;
 
-		public ExplosionSequenceTwo(Sangretorreta25 self_) => turret = self_;
+		public ExplosionSequenceTwo(Sangretorreta25 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceTwoEnumerator(turret);
 
@@ -104,7 +103,7 @@ public class Sangretorreta25 : MonoBehaviour
 		{
 			internal Sangretorreta25 turret;
 
-			public ExplosionSequenceTwoEnumerator(Sangretorreta25 self_) => turret = self_;
+			public ExplosionSequenceTwoEnumerator(Sangretorreta25 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

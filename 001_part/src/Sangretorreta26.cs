@@ -64,7 +64,6 @@ public class Sangretorreta26 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta26 self = this;
 		// Checks are "not above", so a value exactly on a threshold already shows the effect.
 		if (!(liveturret > 50))
 		{
@@ -83,7 +82,7 @@ public class Sangretorreta26 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -94,7 +93,7 @@ public class Sangretorreta26 : MonoBehaviour
 	{
 		internal Sangretorreta26 turret;
 
-		public ExplosionSequenceThree(Sangretorreta26 self_) => turret = self_;
+		public ExplosionSequenceThree(Sangretorreta26 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceThreeEnumerator(turret);
 
@@ -103,7 +102,7 @@ public class Sangretorreta26 : MonoBehaviour
 		{
 			internal Sangretorreta26 turret;
 
-			public ExplosionSequenceThreeEnumerator(Sangretorreta26 self_) => turret = self_;
+			public ExplosionSequenceThreeEnumerator(Sangretorreta26 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

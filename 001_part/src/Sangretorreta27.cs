@@ -64,7 +64,6 @@ public class Sangretorreta27 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta27 self = this;
 		// Electricity appears at 50 or below. Four bala1 hits bring 100 down to 40.
 		if (!(liveturret > 50))
 		{
@@ -83,7 +82,7 @@ public class Sangretorreta27 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -94,7 +93,7 @@ public class Sangretorreta27 : MonoBehaviour
 	{
 		internal Sangretorreta27 turret;
 
-		public ExplosionSequenceFour(Sangretorreta27 self_) => turret = self_;
+		public ExplosionSequenceFour(Sangretorreta27 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceFourEnumerator(turret);
 
@@ -103,7 +102,7 @@ public class Sangretorreta27 : MonoBehaviour
 		{
 			internal Sangretorreta27 turret;
 
-			public ExplosionSequenceFourEnumerator(Sangretorreta27 self_) => turret = self_;
+			public ExplosionSequenceFourEnumerator(Sangretorreta27 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

@@ -65,7 +65,6 @@ public class Sangretorreta28 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta28 self = this;
 		// Effects are turned on and never turned off here. The 50, 30 and 20 thresholds are
 		// cumulative.
 		if (!(liveturret > 50))
@@ -85,7 +84,7 @@ public class Sangretorreta28 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -96,7 +95,7 @@ public class Sangretorreta28 : MonoBehaviour
 	{
 		internal Sangretorreta28 turret;
 
-		public ExplosionSequenceFive(Sangretorreta28 self_) => turret = self_;
+		public ExplosionSequenceFive(Sangretorreta28 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceFiveEnumerator(turret);
 
@@ -105,7 +104,7 @@ public class Sangretorreta28 : MonoBehaviour
 		{
 			internal Sangretorreta28 turret;
 
-			public ExplosionSequenceFiveEnumerator(Sangretorreta28 self_) => turret = self_;
+			public ExplosionSequenceFiveEnumerator(Sangretorreta28 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

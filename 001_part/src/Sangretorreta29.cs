@@ -65,7 +65,6 @@ public class Sangretorreta29 : MonoBehaviour
 
 	public void Update()
 	{
-		Sangretorreta29 self = this;
 		// A value equal to a threshold counts as crossed, because each check is "not greater
 		// than".
 		if (!(liveturret > 50))
@@ -85,7 +84,7 @@ public class Sangretorreta29 : MonoBehaviour
 		// The sequence clears CanSpawnHealth as it starts, so it starts once.
 		if (!(liveturret > 0) && CanSpawnHealth)
 		{
-			StartCoroutine_Auto(self.dieturret());
+			StartCoroutine_Auto(dieturret());
 		}
 	}
 
@@ -96,7 +95,7 @@ public class Sangretorreta29 : MonoBehaviour
 	{
 		internal Sangretorreta29 turret;
 
-		public ExplosionSequenceSix(Sangretorreta29 self_) => turret = self_;
+		public ExplosionSequenceSix(Sangretorreta29 turret) => this.turret = turret;
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator() => new ExplosionSequenceSixEnumerator(turret);
 
@@ -105,7 +104,7 @@ public class Sangretorreta29 : MonoBehaviour
 		{
 			internal Sangretorreta29 turret;
 
-			public ExplosionSequenceSixEnumerator(Sangretorreta29 self_) => turret = self_;
+			public ExplosionSequenceSixEnumerator(Sangretorreta29 turret) => this.turret = turret;
 
 			public override bool MoveNext()
 			{

@@ -26,9 +26,9 @@ public class emitpropulsor : MonoBehaviour
 			base.particleEmitter.emit = true;
 			// The light pulses between 0 and 0.696 (0.58 × 1.2) once per duration. Sounds play at
 			// most once every soundrate seconds.
-			float num = Time.time / duration * 2f * 3.1415927f;
-			float num2 = Mathf.Cos(num) * 0.29f + 0.29f;
-			base.light.intensity = num2 * 1.2f;
+			float phase = Time.time / duration * 2f * Mathf.PI;
+			float pulse = Mathf.Cos(phase) * 0.29f + 0.29f;
+			base.light.intensity = pulse * 1.2f;
 			if (Time.time > nextsound)
 			{
 				base.audio.PlayOneShot(jetsound);

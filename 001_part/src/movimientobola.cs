@@ -17,10 +17,10 @@ public class movimientobola : MonoBehaviour
 
 	public void Update()
 	{
-		float num = (float)this.horizontalSpeed * Input.GetAxis("Mouse X") * Time.deltaTime;
-		float num2 = this.verticalSpeed * Input.GetAxis("Mouse Y") * Time.deltaTime;
+		float horizontal = this.horizontalSpeed * Input.GetAxis("Mouse X") * Time.deltaTime;
+		float vertical = this.verticalSpeed * Input.GetAxis("Mouse Y") * Time.deltaTime;
 		// Moves in local space. z is never changed.
-		base.transform.Translate(num, num2, 0f);
+		base.transform.Translate(horizontal, vertical, 0f);
 	}
 
 	public void Main()

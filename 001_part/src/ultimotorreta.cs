@@ -22,14 +22,14 @@ public class ultimotorreta : MonoBehaviour
 		rotation.y = y;
 		this.miTorreta.transform.eulerAngles = rotation;
 		float x = base.transform.eulerAngles.x;
-		Vector3 rotation3 = this.miCanion.transform.eulerAngles;
-		rotation3.x = x;
-		this.miCanion.transform.eulerAngles = rotation3;
+		Vector3 canionRotation = this.miCanion.transform.eulerAngles;
+		canionRotation.x = x;
+		this.miCanion.transform.eulerAngles = canionRotation;
 		float z = base.transform.eulerAngles.z;
 		// miTorreta is read again, so the y written above is kept.
-		Vector3 rotation5 = this.miTorreta.transform.eulerAngles;
-		rotation5.z = z;
-		this.miTorreta.transform.eulerAngles = rotation5;
+		rotation = this.miTorreta.transform.eulerAngles;
+		rotation.z = z;
+		this.miTorreta.transform.eulerAngles = rotation;
 	}
 
 	public void Main()
