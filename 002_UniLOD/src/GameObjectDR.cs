@@ -11,9 +11,7 @@ public class GameObjectDR : DR {
 	public override Type GetSourceType() { return typeof(GameObject); }
 	
 	public override DR CreateInstance() {
-		GameObjectDR GameObjDR = new GameObjectDR();
-		
-		return GameObjDR;
+		return new GameObjectDR();
 	}
 	
 	public override void SetSrc(UnityEngine.Object Data) {

@@ -20,9 +20,7 @@ public class MaterialDR : DR {
 	public override Type GetSourceType() { return typeof(Material); }
 	
 	public override DR CreateInstance() {
-		MaterialDR MatDR = new MaterialDR();
-		
-		return MatDR;
+		return new MaterialDR();
 	}
 	
 	/// <summary>

@@ -13,9 +13,7 @@ public class MeshDR : DR {
 	public override Type GetSourceType() { return typeof(Mesh); }
 	
 	public override DR CreateInstance() {
-		MeshDR MeshDR = new MeshDR();
-		
-		return MeshDR;
+		return new MeshDR();
 	}
 	
 	/// <summary>

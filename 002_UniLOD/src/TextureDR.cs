@@ -14,9 +14,7 @@ public class TextureDR : DR {
 	public override Type GetSourceType() { return typeof(Texture); }
 	
 	public override DR CreateInstance() {
-		TextureDR TexDR = new TextureDR();
-		
-		return TexDR;
+		return new TextureDR();
 	}
 	
 	/// <summary>

@@ -370,7 +370,7 @@ namespace UniLOD {
 		
 		public float GetLoadProgress() {
 			if (TotalLoadingSize != 0f) {
-				return ((float)CurrentLoadingSize)/((float)TotalLoadingSize);
+				return CurrentLoadingSize/TotalLoadingSize;
 			}
 			else {
 				return -1f;

@@ -160,19 +160,19 @@ namespace UniLOD {
                         for (int i = First; i < Length; i++) {
                             SetMesh(LOD.GetLODMeshAsset(i), i);
 
-                            Material tmp = LOD.GetLODMaterialAsset(i);
+                            Material LODMaterial = LOD.GetLODMaterialAsset(i);
 
                             // Material properties are read by name, so shaders lacking _MainTex or
                             // _BumpMap simply leave those texture slots empty.
-                            if (tmp.HasProperty("_MainTex")) {
-                                Texture Current = tmp.GetTexture("_MainTex");
+                            if (LODMaterial.HasProperty("_MainTex")) {
+                                Texture Current = LODMaterial.GetTexture("_MainTex");
                                 if (Current != null) {
                                     SetDiffuseTexture((Texture2D)Current, i);
                                     HasDiffuse = true;
                                 }
                             }
-                            if (tmp.HasProperty("_BumpMap")) {
-                                Texture Current = tmp.GetTexture("_BumpMap");
+                            if (LODMaterial.HasProperty("_BumpMap")) {
+                                Texture Current = LODMaterial.GetTexture("_BumpMap");
                                 if (Current != null) {
                                     SetBumpTexture((Texture2D)Current, i);
                                     HasNormal = true;
@@ -182,7 +182,7 @@ namespace UniLOD {
                             // A level counts as "Original" unless its material uses exactly the
                             // built-in Diffuse shader, matching how CreateNewPrefab builds
                             // non-original materials.
-                            UseOriginalShader[i] = (tmp.shader != Shader.Find("Diffuse"));
+                            UseOriginalShader[i] = (LODMaterial.shader != Shader.Find("Diffuse"));
                             SelectedLayers[i] = LOD.GetLODLayer(i);
 
                             if (LOD.ColliderMesh != null) {

@@ -120,12 +120,12 @@ namespace UniLOD
         {
             // One extra slot past the quality levels holds the shadow distance, so the array has
             // Count + 1 entries, for example 4 with the three default levels.
-            _LODDistances = new float[(int)LODQualityLevels.Count + 1];//better cull distance cast shadow distance
-            for (int i = (int)LODQualityLevels.Count - 1; i >= 0; i--)
+            _LODDistances = new float[LODQualityLevels.Count + 1];//better cull distance cast shadow distance
+            for (int i = LODQualityLevels.Count - 1; i >= 0; i--)
             {
                 _LODDistances[i] = LODQualityLevels.GetDefaultDistance(i);
             }
-            _LODDistances[(int)LODQualityLevels.Count] = 0;//shadow distance
+            _LODDistances[LODQualityLevels.Count] = 0;//shadow distance
         }
 
         public void AddModels(LODModelInternal[] NewModels)
@@ -294,16 +294,15 @@ namespace UniLOD
                     }
                     else//Collider meshes differ so combine them separately
                     {
-                        Texture2D tmp1, tmp2;
-                        Vector3 tmp3;
+                        Vector3 ColliderCenter;
                         // A null material array and zero texture sizes are passed, so this combine
                         // is used only for geometry and the texture outputs are ignored.
-                        ModelCombine.CombineStatic(ColliderMeshes.ToArray(), ColliderMatrixs.ToArray(), null, 0, 0, out ColliderMesh, out tmp1, out tmp2, out tmp3);
-                        // Its vertices are relative to its own centre, tmp3; the group sits at Center.
+                        ModelCombine.CombineStatic(ColliderMeshes.ToArray(), ColliderMatrixs.ToArray(), null, 0, 0, out ColliderMesh, out _, out _, out ColliderCenter);
+                        // Its vertices are relative to its own centre, ColliderCenter; the group sits at Center.
                         Vector3[] ColliderVertices = ColliderMesh.vertices;
                         for (int i = 0; i < ColliderVertices.Length; i++)
                         {
-                            ColliderVertices[i] += tmp3 - Center;
+                            ColliderVertices[i] += ColliderCenter - Center;
                         }
                         ColliderMesh.vertices = ColliderVertices;
                     }

@@ -66,7 +66,7 @@ namespace UniLOD
             {
                 if (_LODMeshAssets == null || _LODMeshAssets.Length == 0)
                 {
-                    _LODMeshAssets = new Mesh[(int)LODQualityLevels.Count];
+                    _LODMeshAssets = new Mesh[LODQualityLevels.Count];
                 }
                 return _LODMeshAssets;
             }
@@ -77,7 +77,7 @@ namespace UniLOD
             {
                 if (_LODMaterialAssets == null || _LODMaterialAssets.Length == 0)
                 {
-                    _LODMaterialAssets = new Material[(int)LODQualityLevels.Count];
+                    _LODMaterialAssets = new Material[LODQualityLevels.Count];
                 }
                 return _LODMaterialAssets;
             }
@@ -88,7 +88,7 @@ namespace UniLOD
             {
                 if (_Layers == null || _Layers.Length == 0)
                 {
-                    _Layers = new int[(int)LODQualityLevels.Count];
+                    _Layers = new int[LODQualityLevels.Count];
                 }
                 return _Layers;
             }
@@ -99,7 +99,7 @@ namespace UniLOD
             {
                 if (_IDs == null || _IDs.Length == 0)
                 {
-                    _IDs = new int[(int)LODQualityLevels.Count];
+                    _IDs = new int[LODQualityLevels.Count];
                 }
                 return _IDs;
             }
@@ -110,7 +110,7 @@ namespace UniLOD
             {
                 if (_LODGroups == null || _LODGroups.Length == 0)
                 {
-                    _LODGroups = new LODGroupingInternal[(int)LODQualityLevels.Count];
+                    _LODGroups = new LODGroupingInternal[LODQualityLevels.Count];
                 }
                 return _LODGroups;
             }
@@ -170,12 +170,12 @@ namespace UniLOD
         {
             // Like the group, the last entry after the Count quality levels is the shadow distance
             // and starts at 0.
-            _LODDistances = new float[(int)LODQualityLevels.Count + 1];//better cull distance cast shadow distance
-            for (int i = (int)LODQualityLevels.Count - 1; i >= 0; i--)
+            _LODDistances = new float[LODQualityLevels.Count + 1];//better cull distance cast shadow distance
+            for (int i = LODQualityLevels.Count - 1; i >= 0; i--)
             {
                 _LODDistances[i] = LODQualityLevels.GetDefaultDistance(i);
             }
-            _LODDistances[(int)LODQualityLevels.Count] = 0;//shadow distance
+            _LODDistances[LODQualityLevels.Count] = 0;//shadow distance
         }
 
         //Assets
@@ -327,7 +327,7 @@ namespace UniLOD
                         ForceColliderChange = false;
                     }
                     bool IsMesh = false;
-                    for (int i = 0; i < (int)LODQualityLevels.Count; i++)
+                    for (int i = 0; i < LODQualityLevels.Count; i++)
                     {
                         if (CurrentCollider.sharedMesh == LODMeshAssets[i])
                         {

@@ -385,8 +385,7 @@ namespace UniLOD
 		/// </summary>
 		public static void CombineSkinned(GameObject[] Objects, Transform[] NewBones, Matrix4x4[] NewBindPoses, bool IgnoreTransforms, out Mesh OutputMesh, out Vector3 NewCenter)
 		{
-			Texture2D a, b;
-			CombineSkinned(Objects, 0, 0, NewBones, NewBindPoses, IgnoreTransforms, out OutputMesh, out a, out b, out NewCenter);
+			CombineSkinned(Objects, 0, 0, NewBones, NewBindPoses, IgnoreTransforms, out OutputMesh, out _, out _, out NewCenter);
 		}
 		
 		/// <summary>

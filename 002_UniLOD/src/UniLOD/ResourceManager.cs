@@ -29,9 +29,9 @@ namespace UniLOD {
 		private static AssetResourceManagerInternal ARM {
 			get {
 				if (_ARM == null) {
-					UnityEngine.Object LoadedABM = UnityEngine.Object.FindObjectOfType(typeof(AssetResourceManagerInternal));
-					if (LoadedABM != null) {
-						_ARM = (AssetResourceManagerInternal)LoadedABM;
+					UnityEngine.Object LoadedARM = UnityEngine.Object.FindObjectOfType(typeof(AssetResourceManagerInternal));
+					if (LoadedARM != null) {
+						_ARM = (AssetResourceManagerInternal)LoadedARM;
 					}
 				}
 				return _ARM;
